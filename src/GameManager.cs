@@ -78,7 +78,7 @@ public class GameManager : MonoBehaviour
 		playerDriverCreated = false;
 		nextShieldDistanceAllowed = 0f;
 		Shield.shieldOnField = false;
-		instance = this;
+		GameManager.instance = this;
 
 		Application.targetFrameRate = 60;
 		QualitySettings.shadowDistance = 20;

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Keeps the live road as a doubly linked chain of sections. New sections are appended in front of

@@ -67,11 +67,11 @@ namespace android.os
         }
 
         /// <summary>
-        /// data and reply must be non-null, since their jo handles are read directly.
+        /// data must be non-null; reply may be null (one-way calls).
         /// </summary>
         public bool transact(int code, Parcel data, Parcel reply, int flags) 
         {
-            return jo.Call<bool>("transact", code, data.jo, reply.jo, flags);
+            return jo.Call<bool>("transact", code, data.jo, reply == null ? null : reply.jo, flags);
         }
 
     }
