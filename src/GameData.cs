@@ -557,7 +557,7 @@ public class GameData
 
 	void BufferRead(BinaryReader bin, byte[] buffer, int count)
 	{
-		int read = bin.Read(buffer, 0, count);
+		int read = bin.BaseStream.ReadAtLeast(buffer.AsSpan(0, count), count, false);
 
 		if (read < count)
 		{

@@ -101,8 +101,7 @@ namespace UnityEngine
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
-			xform = new Transform();
-			Attach(xform);
+			Attach(new Transform());
 			inScene = !Host.BuildingPrefab;
 			Host.Register(this);
 			foreach (var t in components)
@@ -382,7 +381,7 @@ namespace UnityEngine
 				root = CopyTree(sourceGo.transform, map, made);
 				root.name = sourceGo.name + "(Clone)";
 				foreach (var pair in map.ToArray())
-					if (pair.Key is Component src && !(src is Transform))
+					if (pair.Key is Component src && src.GetType() != typeof(Transform))
 						CopyFields(src, (Component)pair.Value, map);
 				root.transform.SetParent(parent, false);
 				if (position.HasValue)

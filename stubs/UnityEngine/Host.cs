@@ -42,6 +42,7 @@ namespace UnityEngine
 			doomed.Clear();
 			mail.Clear();
 			PlayerPrefs.DeleteAll();
+			SocialPlatforms.Local.Reset();
 			Time.Reset();
 			Input.Reset();
 			Screen.SetSize(1080, 1920);
@@ -160,9 +161,10 @@ namespace UnityEngine
 				foreach (var child in go.transform.children.ToArray())
 					DestroyNow(child.gameObject);
 				foreach (var c in go.components.ToArray())
-					DestroyNow(c);
+					if (!(c is Transform))
+						DestroyNow(c);
 				go.transform.SetParent(null, false);
-				go.destroyed = true;
+				go.transform.destroyed = go.destroyed = true;
 				objects.Remove(go);
 			}
 			else if (target is Component c)

@@ -132,11 +132,6 @@ namespace UnityEngine
 			pixels = new Color32[width * height];
 		}
 
-		public Color32 GetPixel(int x, int y)
-		{
-			return pixels[y * width + x];
-		}
-
 		/// <summary>Copies the active render target (or the screen) into the texture. Nothing is
 		/// drawn, so the pixels read are the cleared target: opaque black.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
