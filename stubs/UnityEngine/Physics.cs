@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics. Not rebuilt: a non-kinematic Rigidbody moves by its velocity each fixed
-// step, with its drag, and forces change that velocity; no gravity, no collision detection, raycasts find
-// nothing. Contacts come from the host (Host.Contact).
+// step, with its drag, and forces change that velocity; no gravity, no collision detection. Raycasts meet
+// box, sphere and capsule colliders (a capsule as its box). Contacts come from the host (Host.Contact).
 using System;
 using System.Linq;
 
@@ -95,11 +95,78 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody { get { return GetComponentsInParent<Rigidbody>(true).FirstOrDefault(); } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 		public Vector3 ClosestPoint(Vector3 position) { return transform.position; }
+		internal virtual bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
+		{
+			distance = 0f;
+			normal = Vector3.up;
+			return false;
+		}
+
+		/// <summary>A ray against a box in this collider's local space; no hit from inside.</summary>
+		internal bool IntersectBox(Vector3 center, Vector3 size, Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
+		{
+			Vector3 lo = transform.InverseTransformPoint(origin) - center;
+			Vector3 ld = transform.InverseTransformPoint(origin + dir) - center - lo;
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			int axis = 0;
+			for (int i = 0; i < 3; ++i)
+			{
+				float half = Mathf.Abs(size[i]) * 0.5f;
+				if (Mathf.Abs(ld[i]) < 1e-8f)
+				{
+					if (Mathf.Abs(lo[i]) > half)
+						break;
+					continue;
+				}
+				float t1 = (-half - lo[i]) / ld[i], t2 = (half - lo[i]) / ld[i];
+				if (Mathf.Min(t1, t2) > near)
+				{
+					near = Mathf.Min(t1, t2);
+					axis = i;
+				}
+				far = Mathf.Min(far, Mathf.Max(t1, t2));
+			}
+			Vector3 n = Vector3.zero;
+			n[axis] = -Mathf.Sign(ld[axis]);
+			normal = transform.TransformDirection(n).normalized;
+			distance = near;
+			return near >= 0f && near <= far && !float.IsInfinity(near);
+		}
 	}
 
-	public class BoxCollider : Collider { public Vector3 center { get; set; } public Vector3 size { get; set; } = Vector3.one; }
-	public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
-	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2f; public int direction { get; set; } = 1; }
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+		internal override bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal) { return IntersectBox(center, size, origin, dir, out distance, out normal); }
+	}
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		internal override bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
+		{
+			Vector3 c = transform.TransformPoint(center), s = transform.lossyScale;
+			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+			float along = Vector3.Dot(c - origin, dir), gap = (c - origin - dir * along).sqrMagnitude;
+			distance = along - Mathf.Sqrt(Mathf.Max(r * r - gap, 0f));
+			normal = (origin + dir * distance - c).normalized;
+			return gap <= r * r && distance >= 0f;
+		}
+	}
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public int direction { get; set; } = 1;
+		internal override bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
+		{
+			Vector3 size = Vector3.one * radius * 2f;
+			size[direction] = Mathf.Max(height, radius * 2f);
+			return IntersectBox(center, size, origin, dir, out distance, out normal);
+		}
+	}
 	public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
 
 	public struct JointSpring { public float spring; public float damper; public float targetPosition; }
@@ -192,18 +259,24 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = -5;
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return false; }
+		public static bool queriesHitTriggers { get; set; } = true;
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(origin, direction, out _, maxDistance, layerMask); }
+		/// <summary>The nearest enabled collider of the mask's layers that the ray meets within maxDistance.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction query = QueryTriggerInteraction.UseGlobal)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			if (direction.sqrMagnitude == 0f)
+				return false;
+			Vector3 dir = direction.normalized;
+			bool hitTriggers = query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+			foreach (var c in Object.FindObjectsOfType<Collider>())
+				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (hitTriggers || !c.isTrigger)
+					&& c.Intersect(origin, dir, out float d, out Vector3 n) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
+					hitInfo = new RaycastHit { collider = c, distance = d, point = origin + dir * d, normal = n };
+			return hitInfo.collider != null;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			hitInfo = default(RaycastHit);
-			return false;
-		}
+		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
 	}
 
