@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using System.Collections.Generic;
 
 /// <summary>
 /// Spends 100 coins on a random vehicle, unlocks it and shows it in its crate; Use drives it from
@@ -44,15 +43,8 @@ public class PrizeScreen : MonoBehaviour
 
 		// The prize is a standard vehicle: not the default one, not a premium one.
 		VehicleInfo[] data = VehicleInfoSet.instance.data;
-		List<int> choices = new List<int>();
-		for (int i = 1; i < data.Length; ++i)
-		{
-			if (!data[i].premium)
-			{
-				choices.Add(i);
-			}
-		}
-		prizeVehicle = (choices.Count > 0) ? choices[UnityEngine.Random.Range(0, choices.Count)] : GameData.DEFAULT_VEHICLE;
+		int[] choices = VehicleInfoSet.instance.standardSet;
+		prizeVehicle = (choices.Length > 0) ? choices[UnityEngine.Random.Range(0, choices.Length)] : GameData.DEFAULT_VEHICLE;
 
 		bool wasAvailable = GameData.GetVehicleAvailable(prizeVehicle);
 
