@@ -25,7 +25,7 @@ public static class Program
 		while ((line = Console.ReadLine()) != null)
 		{
 			Run(line);
-			if (line.Trim() == "quit")
+			if (line.Trim().Split(' ')[0].Equals("quit", StringComparison.OrdinalIgnoreCase))
 			{
 				return 0;
 			}
@@ -38,6 +38,7 @@ public static class Program
 	public static void Launch()
 	{
 		held.Clear();
+		Host.Reset();
 		Assets.Register();
 		Scenes.Register();
 		Host.LoadScene(0);
@@ -137,7 +138,7 @@ public static class Program
 				return Show();
 			case "quit":
 				Host.Quit();
-				return "bye";
+				return "";
 			default:
 				return "unknown command: " + command + " (" + usage + ")";
 		}

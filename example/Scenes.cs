@@ -183,10 +183,13 @@ public static class Scenes
 		Hud(shotRig);
 
 		Transform debug = Canvas("DebugCanvas");
-		debug.gameObject.AddComponent<DebugCanvas>();
+		// The frame rate stays shown between its updates.
+		debug.gameObject.AddComponent<DebugCanvas>().clear1OnUpdate = false;
 		debug.gameObject.AddComponent<HUDFPS>();
 		Label("Line1", debug);
 		Label("Line2", debug);
+		Obj("DebugGraph", debug).AddComponent<DebugGraph>();
+		Obj("ReplayManager").AddComponent<ReplayManager>();
 
 		// Six cameras render the sky's cube faces once.
 		Transform skybox = Obj("SkyboxCapture").transform;
@@ -208,10 +211,10 @@ public static class Scenes
 		Transform s = Obj("StartSection", null, 0f, 0f, roadStart - 10f).transform;
 		Obj("StartPoint", s);
 		Obj("EndPoint", s, 0f, 0f, 40f);
-		GameObject road = Obj("Road", s, 0f, 0f, 20f);
+		GameObject road = Obj("Road", s, 0f, -0.5f, 20f);
 		road.layer = LayerMask.NameToLayer("Ground");
 		road.AddComponent<MeshRenderer>();
-		road.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 40f);
+		road.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 40f);
 		s.gameObject.AddComponent<WorldSection>();
 	}
 
@@ -424,7 +427,8 @@ public static class Scenes
 		pitch.initAngle = 10f;
 		pitch.rotationSpeed = 2f;
 		pitch.lerpSpeed = 2f;
-		Cam("Main Camera", pitch.transform, 0f, 0.5f, -7f, "MainCamera");
+		Camera view = Cam("Main Camera", pitch.transform, 0f, 0.5f, -7f, "MainCamera");
+		Obj("CameraLight").AddComponent<CopyTransform>().target = view.transform;
 
 		Transform canvas = Canvas("Canvas");
 		Transform s = Ui("VehicleScreen", canvas, true, true).transform;
