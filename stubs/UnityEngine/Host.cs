@@ -333,7 +333,7 @@ namespace UnityEngine
 				mail.Add((objectName, method, arg));
 		}
 
-		/// <summary>A contact as the physics engine reports it: trigger messages when either collider is a trigger, else collision messages, to both sides.</summary>
+		/// <summary>A contact as the physics engine reports it: trigger messages when either collider is a trigger, else collision messages to both sides; then each moving body loses its speed into the other.</summary>
 		public static void Contact(GameObject a, GameObject b)
 		{
 			var ca = ColliderOf(a);
@@ -347,8 +347,16 @@ namespace UnityEngine
 			}
 			else
 			{
-				Notify(ca, "OnCollisionEnter", new Collision(ca, cb));
-				Notify(cb, "OnCollisionEnter", new Collision(cb, ca));
+				var hits = new[] { new Collision(ca, cb), new Collision(cb, ca) };
+				Notify(ca, "OnCollisionEnter", hits[0]);
+				Notify(cb, "OnCollisionEnter", hits[1]);
+				foreach (var hit in hits)
+				{
+					var body = hit.contacts[0].thisCollider.attachedRigidbody;
+					Vector3 normal = hit.contacts[0].normal;
+					if (body != null && !body.isKinematic && Vector3.Dot(body.velocity, normal) < 0f)
+						body.velocity -= normal * Vector3.Dot(body.velocity, normal);
+				}
 			}
 		}
 

@@ -241,7 +241,9 @@ namespace UnityEngine
 			var theirs = other.attachedRigidbody;
 			relativeVelocity = (mine != null ? mine.velocity : Vector3.zero) - (theirs != null ? theirs.velocity : Vector3.zero);
 			Vector3 a = self.transform.position, b = other.transform.position;
-			contacts = new[] { new ContactPoint { point = (a + b) * 0.5f, normal = (a - b).sqrMagnitude > 0f ? (a - b).normalized : Vector3.up, thisCollider = self, otherCollider = other } };
+			// The normal points at this side, against the way it ran into the other.
+			Vector3 normal = relativeVelocity.sqrMagnitude > 0f ? -relativeVelocity.normalized : (a - b).sqrMagnitude > 0f ? (a - b).normalized : Vector3.up;
+			contacts = new[] { new ContactPoint { point = (a + b) * 0.5f, normal = normal, thisCollider = self, otherCollider = other } };
 		}
 	}
 
