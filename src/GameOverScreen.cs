@@ -41,6 +41,7 @@ public class GameOverScreen : MonoBehaviour
 	GameObject gpgLeaderboardImage;
 	GameObject gpgSignInImage;
 	bool scoreReported;
+	float distance;
 
 	bool hasBeenEnabled;
 
@@ -275,7 +276,7 @@ public class GameOverScreen : MonoBehaviour
 	void OnUserSignedIn (bool signedIn)
 	{
 		if (signedIn && !scoreReported) {
-			Leaderboards.ReportScore (LEADERBOARD_ID, (long)(GameData.travelledDistance * 1000.0f), true, null);
+			Leaderboards.ReportScore (LEADERBOARD_ID, (long)(distance * 1000.0f), true, null);
 			scoreReported = true;
 		}
 		gpgLeaderboardImage.SetActive (signedIn);
@@ -298,7 +299,7 @@ public class GameOverScreen : MonoBehaviour
 		hasBeenEnabled = true;
 
 		// Stats
-		float distance = GameData.travelledDistance;
+		distance = GameData.travelledDistance;
 		GameData.ApplySessionStats();
 		GameData.ResetSessionStats();
 		GameData.Save();

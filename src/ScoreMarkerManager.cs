@@ -6,7 +6,7 @@ public class ScoreMarkerManager : MonoBehaviour
     public static ScoreMarkerManager instance;
     public GameObject markerPrefab;
 
-    const string LEADERBOARD_ID = "LEADERBOARD_ID_PLACEHOLDER";
+    const string LEADERBOARD_ID = "YOUR_LEADERBOARD_ID";
 
     LeaderboardScore[] scores;
     int nextScore = -1;

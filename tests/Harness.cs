@@ -29,6 +29,8 @@ public static class Harness
 
 	static object Items(object value)
 	{
+		if (value is Array a)
+			return a.Clone();
 		if (value is IDictionary d)
 			return d.Keys.Cast<object>().Select(k => (object)new DictionaryEntry(k, d[k])).ToList();
 		return value is IEnumerable e && !(value is string) && !(value is Array) ? e.Cast<object>().ToList() : null;
@@ -56,7 +58,9 @@ public static class Harness
 		{
 			if (!field.IsInitOnly)
 				field.SetValue(null, value);
-			if (items == null || value == null)
+			if (items is Array saved)
+				Array.Copy(saved, (Array)value, saved.Length);
+			if (items == null || value == null || items is Array)
 				continue;
 			value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
 			foreach (var item in (List<object>)items)
