@@ -78,14 +78,10 @@ public class InputManager : MonoBehaviour
             }
         }
 
-        if (!steering)
+        if (!steering && Input.GetAxis("Horizontal") != 0.0f)
         {
             steeringInputValue = Input.GetAxis("Horizontal");
-
-            if (steeringInputValue != 0.0f)
-            {
-                steering = true;
-            }
+            steering = true;
         }
 
         if (!steering && steeringInputValue != 0.0f)

@@ -101,6 +101,10 @@ public class TimeScaleController : MonoBehaviour
         {
             Time.timeScale = 1f;
         }
+        else if (on)
+        {
+            Time.timeScale = minScale;
+        }
     }
 
     #endregion
