@@ -24,8 +24,8 @@ public class FadeImageOverTime : MonoBehaviour
         if (!fadeComplete)
         {
             // Color.Lerp clamps t, so the final frame lands exactly on endColor.
-            image.color = Color.Lerp(startColor, endColor, currentTime / duration);
             currentTime += Time.deltaTime;
+            image.color = Color.Lerp(startColor, endColor, currentTime / duration);
 
             if (currentTime >= duration)
             {

@@ -48,6 +48,9 @@ public static class Harness
 
 	static void Fresh()
 	{
+		// Work the last launch left on the thread pool or the device's UI thread ends before its statics go.
+		for (int i = 0; i < 500 && System.Threading.ThreadPool.PendingWorkItemCount > 0; ++i)
+			System.Threading.Thread.Sleep(10);
 		StandIns.Java.UiThread.WaitIdle();
 		if (snapshot == null)
 		{

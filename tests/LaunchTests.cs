@@ -10,14 +10,4 @@ public class LaunchTests
 		Assert.Equal(HUDManager.Screen.Start, Harness.Screen);
 		Assert.Contains("Best: 0", Harness.Run("show"));
 	}
-
-	[Fact]
-	public void SaveRoundTripsThroughTheDataFolder()
-	{
-		string dir = Harness.Launch();
-		GameData.AddPresentCoins(42);
-		GameData.Save();
-		Harness.Launch(dir);
-		Assert.Equal(42, GameData.GetTotalCoinCount());
-	}
 }

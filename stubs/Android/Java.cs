@@ -25,19 +25,21 @@ namespace StandIns.Java
 	public static class UiThread
 	{
 		static readonly Queue<Action> queue = new Queue<Action>();
-		static Thread thread;
+		static readonly Thread thread = Start();
 		static bool busy;
+
+		static Thread Start()
+		{
+			var t = new Thread(Run) { IsBackground = true, Name = "Android UI thread" };
+			t.Start();
+			return t;
+		}
 
 		public static void Post(Action work)
 		{
 			lock (queue)
 			{
 				queue.Enqueue(work);
-				if (thread == null)
-				{
-					thread = new Thread(Run) { IsBackground = true, Name = "Android UI thread" };
-					thread.Start();
-				}
 				Monitor.PulseAll(queue);
 			}
 		}

@@ -68,7 +68,9 @@ namespace android.content
                 return false;
             }
 
-            bound = activity.Call<bool>("bindService", intent, this, BIND_AUTO_CREATE);
+            // The connection may be told of the service, and unbind, before bindService returns here.
+            bound = true;
+            bound = activity.Call<bool>("bindService", intent, this, BIND_AUTO_CREATE) && bound;
 
             intent.Dispose();
 
