@@ -73,6 +73,9 @@ public class ScreenTests
 		Assert.Equal(HUDManager.Screen.Start, Harness.Screen);
 		Assert.Equal("Best: 0", Harness.Label("Distance"));
 		Assert.Equal(0f, GameData.GetTravelledDistanceMax());
+		Harness.Run("click ShopButton", "wait 1");
+		Assert.Equal(0f, AudioListener.volume);
+		Assert.False(AudioManager.instance.IsSoundEnabled());
 	}
 
 	[Fact]
