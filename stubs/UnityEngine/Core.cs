@@ -8,7 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Object
@@ -19,8 +18,6 @@ namespace UnityEngine
 		string objectName = "";
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -35,14 +32,10 @@ namespace UnityEngine
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 		public override int GetHashCode() { return id; }
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, null, null); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, null, null); }
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, position, rotation); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
@@ -63,7 +56,6 @@ namespace UnityEngine
 		}
 
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -95,7 +87,6 @@ namespace UnityEngine
 		public Transform transform { get { return xform; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (xform.parent == null || xform.parent.gameObject.activeInHierarchy); } }
-		public bool isStatic { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
@@ -152,9 +143,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -183,10 +172,7 @@ namespace UnityEngine
 		}
 
 		public bool CompareTag(string value) { return tag == value; }
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!activeInHierarchy)
 				return;
@@ -196,11 +182,6 @@ namespace UnityEngine
 					received |= Messages.Send(c, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				UnityEngine.Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var c in GetComponentsInChildren<MonoBehaviour>())
-				Messages.Send(c, methodName, value);
 		}
 
 		public static GameObject Find(string name)
@@ -218,9 +199,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}
 
 	public class Component : Object
@@ -240,7 +218,6 @@ namespace UnityEngine
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
 		public bool CompareTag(string value) { return owner.tag == value; }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null) { owner.BroadcastMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -265,10 +242,7 @@ namespace UnityEngine
 	{
 		internal bool awoken, started, onEnableSent;
 		internal readonly List<Coroutine> routines = new List<Coroutine>();
-		internal readonly List<Host.Invocation> invokes = new List<Host.Invocation>();
-
-		public bool useGUILayout { get; set; }
-		public static void print(object message) { UnityEngine.Debug.Log(message); }
+		internal readonly List<(string method, float due)> invokes = new List<(string, float)>();
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -282,21 +256,11 @@ namespace UnityEngine
 			co.Advance();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			return StartCoroutine((IEnumerator)Messages.Call(this, methodName, value));
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var co in routines.ToArray()) if (co.Runs(routine)) co.Stop(); }
-		public void StopCoroutine(string methodName) { foreach (var co in routines.ToArray()) if (co.method == methodName) co.Stop(); }
 		public void StopAllCoroutines() { foreach (var co in routines.ToArray()) co.Stop(); }
 
-		public void Invoke(string methodName, float time) { invokes.Add(new Host.Invocation(this, methodName, time, -1f)); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new Host.Invocation(this, methodName, time, repeatRate)); }
+		public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time)); }
 		public void CancelInvoke() { invokes.Clear(); }
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking() { return invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
 	}
 
 	public class ScriptableObject : Object
@@ -361,7 +325,7 @@ namespace UnityEngine
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly engine = typeof(Object).Assembly;
 
-		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (!original)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -383,7 +347,6 @@ namespace UnityEngine
 				foreach (var pair in map.ToArray())
 					if (pair.Key is Component src && src.GetType() != typeof(Transform))
 						CopyFields(src, (Component)pair.Value, map);
-				root.transform.SetParent(parent, false);
 				if (position.HasValue)
 					root.transform.position = position.Value;
 				if (rotation.HasValue)

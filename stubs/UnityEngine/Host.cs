@@ -202,7 +202,6 @@ namespace UnityEngine
 				if (go.transform.parent == null && !go.keepOnLoad)
 					DestroyNow(go);
 			ActiveScene = index;
-			Time.levelLoadTime = Time.time;
 			var before = new HashSet<GameObject>(objects);
 			using (Suspend())
 				build();
@@ -279,10 +278,7 @@ namespace UnityEngine
 				foreach (var inv in mb.invokes.ToArray())
 					if (mb && Time.time >= inv.due)
 					{
-						if (inv.repeat < 0f)
-							mb.invokes.Remove(inv);
-						else
-							inv.due += Math.Max(inv.repeat, 0.0001f);
+						mb.invokes.Remove(inv);
 						Messages.Call(mb, inv.method, null);
 					}
 			Broadcast("LateUpdate");
@@ -377,19 +373,6 @@ namespace UnityEngine
 						if (mb && mb.enabled)
 							Messages.Send(mb, message, arg);
 		}
-
-		internal sealed class Invocation
-		{
-			public readonly string method;
-			public float due;
-			public readonly float repeat;
-			public Invocation(MonoBehaviour owner, string method, float time, float repeat)
-			{
-				this.method = method;
-				due = Time.time + time;
-				this.repeat = repeat;
-			}
-		}
 	}
 
 	public class YieldInstruction { }
@@ -400,38 +383,12 @@ namespace UnityEngine
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
-		internal readonly string method;
 		float resumeAt;
 		int resumeFrame;
 		internal bool done;
@@ -440,10 +397,7 @@ namespace UnityEngine
 		{
 			this.owner = owner;
 			stack.Push(routine);
-			method = routine?.GetType().Name.Split('>')[0].TrimStart('<');
 		}
-
-		internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
 		internal void Stop()
 		{
@@ -459,7 +413,6 @@ namespace UnityEngine
 				case WaitForEndOfFrame _: return false;
 				case WaitForFixedUpdate _: return false;
 				case Coroutine c: return c.done;
-				case CustomYieldInstruction c: return !c.keepWaiting;
 				default: return Time.frameCount >= resumeFrame;
 			}
 		}
@@ -494,7 +447,7 @@ namespace UnityEngine
 					continue;
 				}
 				wait = stack.Peek().Current;
-				if (wait is IEnumerator nested && !(wait is CustomYieldInstruction))
+				if (wait is IEnumerator nested)
 				{
 					stack.Push(nested);
 					continue;
@@ -513,7 +466,6 @@ namespace UnityEngine
 		static bool inFixed;
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float fixedTime { get; private set; }
 		public static float deltaTime { get { return inFixed ? fixedDelta : scaledDelta; } }
 		public static float smoothDeltaTime { get { return scaledDelta; } }
@@ -522,12 +474,10 @@ namespace UnityEngine
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		internal static float levelLoadTime;
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
 		internal static void Reset()
 		{
-			time = unscaledTime = fixedTime = scaledDelta = unscaledDelta = levelLoadTime = 0f;
+			time = unscaledTime = fixedTime = scaledDelta = unscaledDelta = 0f;
 			fixedDelta = 0.02f;
 			timeScale = 1f;
 			frameCount = 0;
@@ -553,14 +503,7 @@ namespace UnityEngine
 		internal static void EndFixed() { inFixed = false; scaledDelta = savedDelta; }
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		Menu = 319, Mouse0 = 323, Mouse1, Mouse2
-	}
+	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -568,9 +511,7 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -585,16 +526,16 @@ namespace UnityEngine
 		{
 			int i = touchList.FindIndex(t => t.fingerId == finger);
 			if (i < 0)
-				touchList.Add(new Touch { fingerId = finger, position = position, phase = TouchPhase.Began, tapCount = 1 });
+				touchList.Add(new Touch { fingerId = finger, position = position, phase = TouchPhase.Began });
 			else
-				touchList[i] = new Touch { fingerId = finger, position = position, deltaPosition = position - touchList[i].position, phase = TouchPhase.Moved, tapCount = 1 };
+				touchList[i] = new Touch { fingerId = finger, position = position, phase = TouchPhase.Moved };
 		}
 
 		internal static void Release(int finger)
 		{
 			for (int i = 0; i < touchList.Count; ++i)
 				if (finger < 0 || touchList[i].fingerId == finger)
-					touchList[i] = new Touch { fingerId = touchList[i].fingerId, position = touchList[i].position, phase = TouchPhase.Ended, tapCount = 1 };
+					touchList[i] = new Touch { fingerId = touchList[i].fingerId, position = touchList[i].position, phase = TouchPhase.Ended };
 		}
 
 		internal static void EndFrame()
@@ -602,18 +543,13 @@ namespace UnityEngine
 			pressed.Clear();
 			touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < touchList.Count; ++i)
-				touchList[i] = new Touch { fingerId = touchList[i].fingerId, position = touchList[i].position, phase = TouchPhase.Stationary, tapCount = 1 };
+				touchList[i] = new Touch { fingerId = touchList[i].fingerId, position = touchList[i].position, phase = TouchPhase.Stationary };
 		}
 
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
-		public static bool GetKey(KeyCode key) { return pressed.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static int touchCount { get { return touchList.Count; } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
-		public static Touch[] touches { get { return touchList.ToArray(); } }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 mousePosition { get { return touchList.Count > 0 ? (Vector3)touchList[0].position : Vector3.zero; } }
 		public static bool GetMouseButton(int button) { return button == 0 && touchList.Count > 0 && touchList[0].phase != TouchPhase.Ended; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && touchList.Count > 0 && touchList[0].phase == TouchPhase.Began; }
@@ -626,13 +562,7 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
-		public static float dpi { get { return 320f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static bool autorotateToPortrait { get; set; } = true;
-		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static int sleepTimeout { get; set; }
 
 		internal static void SetSize(int w, int h)
 		{
@@ -648,8 +578,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public int buildIndex { get; internal set; }
-		public string name { get { return "Scene" + buildIndex; } }
-		public bool isLoaded { get { return true; } }
 	}
 
 	public static class SceneManager
