@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Security;
 using System.Threading;
 using UnityEngine;
@@ -25,14 +24,11 @@ namespace StandIns.Java
 	public static class UiThread
 	{
 		static readonly Queue<Action> queue = new Queue<Action>();
-		static readonly Thread thread = Start();
 		static bool busy;
 
-		static Thread Start()
+		static UiThread()
 		{
-			var t = new Thread(Run) { IsBackground = true, Name = "Android UI thread" };
-			t.Start();
-			return t;
+			new Thread(Run) { IsBackground = true, Name = "Android UI thread" }.Start();
 		}
 
 		public static void Post(Action work)
@@ -94,7 +90,6 @@ namespace StandIns.Java
 		public Integer(int value) { this.value = value; }
 		public int intValue() { return value; }
 		internal static object Box(object v) { return v is int i ? new Integer(i) : v; }
-		public override string ToString() { return value.ToString(); }
 	}
 
 	[JavaClass("java.util.ArrayList")]
@@ -107,7 +102,6 @@ namespace StandIns.Java
 		public object get(int index) { return items[index]; }
 		public int size() { return items.Count; }
 		public bool isEmpty() { return items.Count == 0; }
-		public override string ToString() { return "[" + string.Join(", ", items) + "]"; }
 	}
 
 	[JavaClass("java.io.File")]
@@ -116,7 +110,6 @@ namespace StandIns.Java
 		internal readonly string path;
 		public File(string path) { this.path = path; }
 		public string getAbsolutePath() { return Path.GetFullPath(path); }
-		public override string ToString() { return path; }
 	}
 
 	[JavaClass("android.os.Bundle")]
@@ -127,7 +120,6 @@ namespace StandIns.Java
 
 		public bool containsKey(string key) { return map.ContainsKey(key); }
 		public object get(string key) { return Integer.Box(Value(key)); }
-		public int getInt(string key) { return Value(key) is int i ? i : 0; }
 		public string getString(string key) { return Value(key) as string; }
 		public ArrayList getStringArrayList(string key) { return Value(key) as ArrayList; }
 		public object getParcelable(string key) { return Value(key); }
@@ -156,8 +148,6 @@ namespace StandIns.Java
 		}
 
 		object Value(string key) { return map.TryGetValue(key, out object v) ? v : null; }
-
-		public override string ToString() { return "Bundle[{" + string.Join(", ", map.Select(kv => kv.Key + "=" + kv.Value)) + "}]"; }
 
 		public class Creator
 		{

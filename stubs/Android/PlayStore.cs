@@ -22,22 +22,21 @@ namespace StandIns.Java
 
 		public static PlayBilling Current = new PlayBilling();
 		internal static readonly Binder binder = new Service();
+		const string CURRENCY = "USD";
 		static readonly Dictionary<string, string> catalogue = new Dictionary<string, string>();
-		static string currency = "USD";
 
-		/// <summary>The products on sale: id to displayed price (e.g. "$1.99"), all in one currency.</summary>
-		public static void SetCatalogue(IDictionary<string, string> productIdToPrice, string currencyCode = "USD")
+		/// <summary>The products on sale: id to displayed price in US dollars (e.g. "$1.99").</summary>
+		public static void SetCatalogue(IDictionary<string, string> productIdToPrice)
 		{
 			lock (catalogue)
 			{
 				catalogue.Clear();
 				foreach (var kv in productIdToPrice)
 					catalogue[kv.Key] = kv.Value;
-				currency = currencyCode;
 			}
 		}
 
-		protected static bool TryGetPrice(string productId, out string price)
+		static bool TryGetPrice(string productId, out string price)
 		{
 			lock (catalogue)
 				return catalogue.TryGetValue(productId ?? "", out price);
@@ -64,7 +63,7 @@ namespace StandIns.Java
 					details.add(JsonSerializer.Serialize(new Dictionary<string, object>
 					{
 						["productId"] = id, ["type"] = type, ["price"] = price, ["price_amount_micros"] = Micros(price),
-						["price_currency_code"] = currency, ["title"] = id, ["description"] = ""
+						["price_currency_code"] = CURRENCY, ["title"] = id, ["description"] = ""
 					}));
 			}
 			result.putInt("RESPONSE_CODE", RESULT_OK);

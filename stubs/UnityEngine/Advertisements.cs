@@ -7,7 +7,6 @@ namespace UnityEngine.Advertisements
 	public enum ShowResult
 	{
 		Failed,
-		Skipped,
 		Finished,
 	}
 

@@ -73,11 +73,6 @@ namespace UnityEngine
 			if (handle.IsAllocated)
 				handle.Free();
 		}
-
-		public override string ToString()
-		{
-			return obj != null ? obj.ToString() : type.Name;
-		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -105,8 +100,6 @@ namespace UnityEngine
 				if (JavaBridge.TryInvoke(methods.Where(m => m.Name == methodName), this, args, out object result))
 					return result;
 			}
-			if (JavaBridge.TryObjectMethod(this, methodName, args, out object value))
-				return value;
 			throw new MissingMethodException("No such proxy method: " + javaInterface + "." + methodName);
 		}
 
@@ -133,17 +126,13 @@ namespace UnityEngine
 	/// <summary>Finds Java classes by name and calls Java members by name; used by the bridge and by the Java side.</summary>
 	internal static class JavaBridge
 	{
-		static Dictionary<string, Type> classes;
+		static readonly Dictionary<string, Type> classes = typeof(JavaBridge).Assembly.GetTypes()
+			.Select(t => (type: t, java: t.GetCustomAttribute<StandIns.Java.JavaClassAttribute>()))
+			.Where(c => c.java != null)
+			.ToDictionary(c => c.java.name, c => c.type);
 
 		public static Type FindClass(string className)
 		{
-			lock (typeof(JavaBridge))
-			{
-				if (classes == null)
-					classes = typeof(JavaBridge).Assembly.GetTypes()
-						.Where(t => t.GetCustomAttribute<StandIns.Java.JavaClassAttribute>() != null)
-						.ToDictionary(t => t.GetCustomAttribute<StandIns.Java.JavaClassAttribute>().name);
-			}
 			if (classes.TryGetValue(className, out Type type))
 				return type;
 			throw new TypeLoadException("java.lang.ClassNotFoundException: " + className);
@@ -156,15 +145,20 @@ namespace UnityEngine
 			throw new MissingMethodException("No constructor of " + type.Name + " takes these arguments");
 		}
 
-		/// <summary>Calls a Java method by name (static when target is null); a proxy target hands the call to its C# code.</summary>
-		public static object Call(object target, Type type, string name, params object[] args)
+		/// <summary>
+		/// Calls a Java method by name (static when target is null); a proxy target hands the call to its C# code.
+		/// Every Java object also has java.lang.Object's hashCode.
+		/// </summary>
+		public static object Call(object target, Type type, string name, object[] args)
 		{
 			if (target is AndroidJavaProxy proxy)
 				return ToJava(proxy.Invoke(name, args.Select(Wrap).ToArray()));
 			var flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance);
 			var methods = (target != null ? target.GetType() : type).GetMethods(flags).Where(m => m.Name == name);
-			if (TryInvoke(methods, target, args, out object result) || TryObjectMethod(target, name, args, out result))
+			if (TryInvoke(methods, target, args, out object result))
 				return result;
+			if (target != null && name == "hashCode" && args.Length == 0)
+				return target.GetHashCode();
 			throw new MissingMethodException("java.lang.NoSuchMethodError: " + (target != null ? target.GetType() : type).Name + "." + name);
 		}
 
@@ -174,65 +168,35 @@ namespace UnityEngine
 			return Call(target, target.GetType(), name, args);
 		}
 
-		/// <summary>The methods of java.lang.Object, which every Java object has.</summary>
-		public static bool TryObjectMethod(object target, string name, object[] args, out object result)
-		{
-			result = null;
-			if (target == null)
-				return false;
-			if (name == "hashCode" && args.Length == 0)
-				result = target.GetHashCode();
-			else if (name == "toString" && args.Length == 0)
-				result = target.ToString();
-			else if (name == "equals" && args.Length == 1)
-				result = Equals(target, args[0] is AndroidJavaObject o ? o.obj : args[0]);
-			return result != null;
-		}
-
-		/// <summary>Invokes the first method whose parameters take the arguments exactly, else the first that takes them with numeric conversion.</summary>
+		/// <summary>Invokes the first method whose parameters take the arguments as they are.</summary>
 		public static bool TryInvoke(IEnumerable<MethodBase> methods, object target, object[] args, out object result)
 		{
 			result = null;
-			var candidates = methods.ToList();
-			foreach (bool convert in new[] { false, true })
+			var method = methods.FirstOrDefault(m => Takes(m.GetParameters(), args));
+			if (method == null)
+				return false;
+			try
 			{
-				foreach (var m in candidates)
-				{
-					var bound = Bind(m.GetParameters(), args, convert);
-					if (bound == null)
-						continue;
-					try
-					{
-						result = m is ConstructorInfo c ? c.Invoke(bound) : m.Invoke(target, bound);
-					}
-					catch (TargetInvocationException e)
-					{
-						ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-					}
-					return true;
-				}
+				result = method is ConstructorInfo c ? c.Invoke(args) : method.Invoke(target, args);
 			}
-			return false;
+			catch (TargetInvocationException e)
+			{
+				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
+			return true;
 		}
 
-		static object[] Bind(ParameterInfo[] parameters, object[] args, bool convert)
+		static bool Takes(ParameterInfo[] parameters, object[] args)
 		{
 			if (parameters.Length != args.Length)
-				return null;
-			var bound = new object[args.Length];
+				return false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				Type p = parameters[i].ParameterType;
-				object a = args[i];
-				if (a == null ? p.IsValueType : !p.IsInstanceOfType(a))
-				{
-					if (!convert || a == null || !p.IsPrimitive || !a.GetType().IsPrimitive)
-						return null;
-					a = Convert.ChangeType(a, p);
-				}
-				bound[i] = a;
+				if (args[i] == null ? p.IsValueType : !p.IsInstanceOfType(args[i]))
+					return false;
 			}
-			return bound;
+			return true;
 		}
 
 		/// <summary>C# arguments as Java sees them: a wrapped object is the Java object itself.</summary>
@@ -260,9 +224,7 @@ namespace UnityEngine
 				return default(T);
 			if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)))
 				return (T)(object)new AndroidJavaObject(value.GetType(), value);
-			if (value is T t)
-				return t;
-			return (T)Convert.ChangeType(value, typeof(T));
+			return (T)value;
 		}
 	}
 }

@@ -179,15 +179,12 @@ namespace UnityEngine.SocialPlatforms
 		/// <summary>Each player's best score on the board reported since the given time, best first, ranked from 1.</summary>
 		internal static List<Score> Best(string board, DateTime since)
 		{
-			var best = reported.Where(s => s.board == board && s.date >= since)
+			return reported.Where(s => s.board == board && s.date >= since)
 				.GroupBy(s => s.userID)
-				.Select(g => g.OrderByDescending(s => s.value).First())
+				.Select(g => g.MaxBy(s => s.value))
 				.OrderByDescending(s => s.value)
-				.Select(s => new Score { board = s.board, date = s.date, userID = s.userID, value = s.value })
+				.Select((s, i) => new Score { userID = s.userID, value = s.value, rank = i + 1 })
 				.ToList();
-			for (int i = 0; i < best.Count; ++i)
-				best[i].rank = i + 1;
-			return best;
 		}
 
 		internal static void ShowBoard(string board)
