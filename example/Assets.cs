@@ -1,10 +1,7 @@
 // The game's prefabs and assets, made as bare object trees (art is blank: empty objects, empty clips).
-// Register() makes them all and files the Resources ones. Statics, for the scene builders to wire:
-//   VehicleSet (Resources "VehicleSet"), VehiclePrefabs (per vehicle index; VehiclePrefab = index 0),
-//   DriverPrefab, DizzyStarsPrefab, CameraRigPrefab, IntroPrefab, IntroRoadPrefab, UIVehiclePrefab,
-//   CoinPrefab, ShieldPrefab, TrafficPrefabs, CrowPrefab (for the CrowSpawner's pool), ScoreMarkerPrefab,
-//   FXPrefabs (FXManager.prefabs, by FXType), SparkFXPrefab, CoinCollectFXPrefab,
-//   SectionPrefabs (Resources "Sections/<name>"), PropPrefabs (Resources "Props/<name>"),
+// Register() makes them all and files the Resources ones ("VehicleSet", "Sections/<name>", "Props/<name>").
+// Public statics, for the scene builders to wire: DriverPrefab, CameraRigPrefab, IntroPrefab, UIVehiclePrefab,
+//   CrowPrefab (for the CrowSpawner's pool), ScoreMarkerPrefab, FXPrefabs (FXManager.prefabs, by FXType),
 //   MusicClip, OutroClip, SoundEffects (AudioManager's, a clip per SoundType).
 // The store's catalogue gets the locked vehicles' product ids and prices.
 // Sections run along +z from StartPoint (0,0,0) to EndPoint (0,0,length); the road is 12 wide at x=0.
@@ -15,13 +12,14 @@ using UnityEngine.UI;
 
 public static class Assets
 {
-	public static VehicleInfoSet VehicleSet;
-	public static GameObject[] VehiclePrefabs, TrafficPrefabs, FXPrefabs, SectionPrefabs, PropPrefabs;
-	public static GameObject VehiclePrefab, DriverPrefab, DizzyStarsPrefab, CameraRigPrefab, IntroPrefab, IntroRoadPrefab,
-		UIVehiclePrefab, CoinPrefab, ShieldPrefab, CrowPrefab, ScoreMarkerPrefab, SparkFXPrefab, CoinCollectFXPrefab;
+	public static GameObject[] FXPrefabs;
+	public static GameObject DriverPrefab, CameraRigPrefab, IntroPrefab, UIVehiclePrefab, CrowPrefab, ScoreMarkerPrefab;
 	public static AudioClip MusicClip, OutroClip;
 	public static AudioManager.SoundEffect[] SoundEffects;
 
+	static VehicleInfoSet vehicleSet;
+	static GameObject[] trafficPrefabs;
+	static GameObject dizzyStarsPrefab, coinPrefab, shieldPrefab;
 	static AudioClip engineIdle, engineRunning, roadNoise, trafficEngine, horn;
 
 	public static void Register()
@@ -40,23 +38,18 @@ public static class Assets
 			SoundEffects[i] = new AudioManager.SoundEffect { type = type, clip = Clip(type.ToString()) };
 		}
 
-		SparkFXPrefab = Effect("SparkFX");
-		CoinCollectFXPrefab = Effect("CoinCollectFX");
-		FXPrefabs = new GameObject[] { null, SparkFXPrefab, CoinCollectFXPrefab };
+		FXPrefabs = new GameObject[] { null, Effect("SparkFX"), Effect("CoinCollectFX") };
 
-		DizzyStarsPrefab = Host.Prefab(() =>
+		dizzyStarsPrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "DizzyStars");
-			AudioSource sound = root.AddComponent<AudioSource>();
-			sound.clip = Clip("Dizzy");
-			sound.loop = true;
+			root.AddComponent<AudioSource>();
 			root.AddComponent<TimeScalePitch>();
 			root.AddComponent<DizzyStars>();
-			Shape(root, "Stars").AddComponent<Rotator>().yRotationSpeed = 180;
 			return root;
 		});
 		DriverPrefab = Host.Prefab(BuildDriver);
-		VehiclePrefabs = new[]
+		GameObject[] vehiclePrefabs = new[]
 		{
 			BuildVehicle("Hatchback", 25f, 30f, 15f, false, 1f),
 			BuildVehicle("Rally", 28f, 34f, 16f, false, 1f),
@@ -64,25 +57,24 @@ public static class Assets
 			BuildVehicle("Van", 22f, 26f, 13f, true, 0.8f),
 			BuildVehicle("Kart", 22f, 27f, 12f, false, 1.4f),
 		};
-		VehiclePrefab = VehiclePrefabs[0];
-		if (VehicleSet != null)
+		if (vehicleSet != null)
 		{
 			// A set left from an earlier registration would otherwise stay VehicleInfoSet.instance.
-			Object.DestroyImmediate(VehicleSet);
+			Object.DestroyImmediate(vehicleSet);
 		}
-		VehicleSet = ScriptableObject.CreateInstance<VehicleInfoSet>();
-		VehicleSet.name = "VehicleSet";
-		VehicleSet.data = new[]
+		vehicleSet = ScriptableObject.CreateInstance<VehicleInfoSet>();
+		vehicleSet.name = "VehicleSet";
+		vehicleSet.data = new[]
 		{
-			Info("vehicle_hatchback", "hatchback", false, "Hatchback", VehiclePrefabs[0]),
-			Info("vehicle_rally", "hatchback", false, "Rally Hatchback", VehiclePrefabs[1]),
-			Info("vehicle_pickup", "pickup", false, "Pickup", VehiclePrefabs[2]),
-			Info("vehicle_van", "van", false, "Camper Van", VehiclePrefabs[3]),
-			Info("vehicle_kart", "kart", true, "Go-Kart", VehiclePrefabs[4]),
+			Info("vehicle_hatchback", "hatchback", false, "Hatchback", vehiclePrefabs[0]),
+			Info("vehicle_rally", "hatchback", false, "Rally Hatchback", vehiclePrefabs[1]),
+			Info("vehicle_pickup", "pickup", false, "Pickup", vehiclePrefabs[2]),
+			Info("vehicle_van", "van", false, "Camper Van", vehiclePrefabs[3]),
+			Info("vehicle_kart", "kart", true, "Go-Kart", vehiclePrefabs[4]),
 		};
 		// As when Unity loads the asset: OnEnable runs with the data in place and builds the lookups.
-		typeof(VehicleInfoSet).GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(VehicleSet, null);
-		Host.RegisterResource("VehicleSet", VehicleSet);
+		typeof(VehicleInfoSet).GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vehicleSet, null);
+		Host.RegisterResource("VehicleSet", vehicleSet);
 		// The store sells the locked ones; the first is everyone's from the start.
 		StandIns.Java.PlayBilling.SetCatalogue(new Dictionary<string, string>
 		{
@@ -90,10 +82,9 @@ public static class Assets
 		});
 
 		CameraRigPrefab = Host.Prefab(BuildCameraRig);
-		IntroRoadPrefab = Host.Prefab(() =>
+		GameObject introRoadPrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "IntroRoad");
-			Shape(root, "Road", 0f, 0f, 20f);
 			Node(root, "EndPoint", 0f, 0f, 40f);
 			return root;
 		});
@@ -101,7 +92,7 @@ public static class Assets
 		{
 			GameObject root = Node(null, "Intro");
 			IntroController intro = root.AddComponent<IntroController>();
-			intro.roadSectionprefab = IntroRoadPrefab;
+			intro.roadSectionprefab = introRoadPrefab;
 			intro.roadTranslateSpeed = 20f;
 			// Nothing lies under the car here to push it against: a downward kick would only sink it.
 			intro.vehicleVibrationScale = 0f;
@@ -110,31 +101,25 @@ public static class Assets
 		UIVehiclePrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "UIVehicle");
-			GameObject vehicleRoot = Node(root, "VehicleRoot");
-			vehicleRoot.AddComponent<Rotator>().yRotationSpeed = 30;
-			Shape(vehicleRoot, "CarCrate").SetActive(false);
-			SetLayer(root, "UI");
+			Shape(Node(root, "VehicleRoot"), "CarCrate").SetActive(false);
 			return root;
 		});
 
-		CoinPrefab = Host.Prefab(() =>
+		coinPrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "Coin");
 			root.AddComponent<SphereCollider>().isTrigger = true;
 			root.AddComponent<DraranorCoin>();
-			Shape(root, "Mesh").AddComponent<Rotator>().yRotationSpeed = 180;
 			return root;
 		});
-		ShieldPrefab = Host.Prefab(() =>
+		shieldPrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "Shield");
 			SphereCollider area = root.AddComponent<SphereCollider>();
 			area.isTrigger = true;
 			area.radius = 1.2f;
 			root.AddComponent<Shield>();
-			GameObject mesh = Shape(root, "Mesh");
-			mesh.AddComponent<Rotator>().yRotationSpeed = 90;
-			OscillatingMover bob = mesh.AddComponent<OscillatingMover>();
+			OscillatingMover bob = Shape(root, "Mesh").AddComponent<OscillatingMover>();
 			bob.useLocalSpace = true;
 			bob.height = 0.5f;
 			bob.posOffset = new Vector3(0f, 0.5f, 0f);
@@ -142,46 +127,31 @@ public static class Assets
 			root.SetActive(false);
 			return root;
 		});
-		TrafficPrefabs = new[] { BuildTraffic("TrafficCar", 4f, 1200f, 15f), BuildTraffic("TrafficTruck", 7f, 3000f, 12f) };
+		trafficPrefabs = new[] { BuildTraffic("TrafficCar", 4f, 1200f, 15f), BuildTraffic("TrafficTruck", 7f, 3000f, 12f) };
 		CrowPrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "Crow");
-			Crow crow = root.AddComponent<Crow>();
-			crow.flightSpeed = 6f;
-			Shape(root, "Mesh");
-			GameObject voice = Node(root, "Voice");
-			voice.AddComponent<AudioSource>().clip = Clip("Caw");
-			voice.AddComponent<TimeScalePitch>();
+			root.AddComponent<AudioSource>();
+			root.AddComponent<Crow>().flightSpeed = 6f;
 			return root;
 		});
 		ScoreMarkerPrefab = Host.Prefab(() =>
 		{
 			GameObject root = Node(null, "ScoreMarker");
 			root.AddComponent<ScoreMarker>().layerMask = LayerMask.GetMask("Ground");
-			GameObject canvas = Node(root, "Canvas", 0f, 3f, 0f);
-			canvas.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-			GameObject marker = Node(canvas, "UserMarker");
-			marker.AddComponent<Image>();
-			Node(marker, "Text").AddComponent<Text>();
+			Node(Node(Node(root, "Canvas"), "UserMarker"), "Text").AddComponent<Text>();
 			Node(root, "GroundLine").AddComponent<LineRenderer>();
 			return root;
 		});
 
-		PropPrefabs = new[]
-		{
+		FileUnder("Props",
 			Breakable("Tree", "Destructible", true, 1f),
 			Breakable("BigTree", "Destructible", true, 1.6f),
 			Breakable("Bush", "DestructibleSmall", false, 0.7f),
 			Breakable("Sign", "Destructible", false, 1f),
 			Solid("Rock", "Ground", false),
-			Solid("Barrel", "DestructibleSmall", true),
-		};
-		foreach (GameObject prop in PropPrefabs)
-		{
-			Host.RegisterResource("Props/" + prop.name, prop);
-		}
-		SectionPrefabs = new[]
-		{
+			Solid("Barrel", "DestructibleSmall", true));
+		FileUnder("Sections",
 			Section("Straight", 40f, root =>
 			{
 				Field(root, "Trees", -24f, 0f, 0, 1);
@@ -222,21 +192,25 @@ public static class Assets
 				zone.AddComponent<CrashCamZone>();
 				Node(zone, "CamXForm", -12f, 8f, -10f);
 				Field(root, "Trees", 14f, 0f, 0, 1);
-			}),
-		};
-		foreach (GameObject section in SectionPrefabs)
+			}));
+	}
+
+	/// <summary>Files the assets as Resources under the folder, by name.</summary>
+	static void FileUnder(string folder, params GameObject[] assets)
+	{
+		foreach (GameObject asset in assets)
 		{
-			Host.RegisterResource("Sections/" + section.name, section);
+			Host.RegisterResource(folder + "/" + asset.name, asset);
 		}
 	}
 
 	/// <summary>A blank clip of one second.</summary>
-	public static AudioClip Clip(string name)
+	static AudioClip Clip(string name)
 	{
 		return AudioClip.Create(name, 44100, 1, 44100, false);
 	}
 
-	static GameObject Node(GameObject parent, string name, float x = 0f, float y = 0f, float z = 0f)
+	public static GameObject Node(GameObject parent, string name, float x = 0f, float y = 0f, float z = 0f)
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null)
@@ -329,17 +303,15 @@ public static class Assets
 			GameObject mesh = Shape(body, "Mesh");
 			Shape(mesh, "Glass", 0f, 0.5f, 0.6f);
 			Shape(mesh, "Fan", 0f, 0f, 1.8f).AddComponent<Rotator>().zRotationSpeed = 720;
-			Node(Node(body, "Collision"), "COL_Glass", 0f, 0.5f, 0.6f).AddComponent<BoxCollider>();
+			Node(Node(body, "Collision"), "COL_Glass", 0f, 0.5f, 0.6f);
 
 			GameObject fx = Node(body, "FX");
-			Particles(fx, "ExhaustFX").transform.localPosition = new Vector3(0.5f, -0.3f, -2.1f);
-			Particles(fx, "EngineSmokeFX", false).transform.localPosition = new Vector3(0f, 0.4f, 1.8f);
+			Particles(fx, "ExhaustFX");
+			Particles(fx, "EngineSmokeFX", false);
 			Particles(fx, "CrashFX");
 			Particles(fx, "Explosion", false);
 			Particles(fx, "ExplosionSmokeFX", false);
-			GameObject flash = Node(fx, "ExplosionLight");
-			flash.AddComponent<TimedDisableOnEnable>().delay = 0.5f;
-			flash.SetActive(false);
+			Node(fx, "ExplosionLight").SetActive(false);
 			ParticleSystem shieldFX = Particles(fx, "ShieldFX");
 			ShieldFXController shield = shieldFX.gameObject.AddComponent<ShieldFXController>();
 			shield.fx = shieldFX;
@@ -352,7 +324,6 @@ public static class Assets
 			Source(sound, "RoadNoiseSoundSource", roadNoise);
 
 			GameObject steering = Node(body, "SteeringWheelRoot", -0.35f, 0.35f, 0.3f);
-			Shape(steering, "SteeringWheel");
 			Node(steering, "LeftHandAnchor", -0.18f);
 			Node(steering, "RightHandAnchor", 0.18f);
 			Node(body, "DriverPosition", -0.35f, -0.1f, -0.2f);
@@ -415,16 +386,14 @@ public static class Assets
 		impact.impactMagnitude = 3f;
 		impact.inheritVelocity = true;
 		impact.inheritVelocityScale = 0.5f;
-		GameObject spine = Node(hips, "Spine", 0f, 0.3f, 0f);
-		GameObject head = Node(spine, "Head", 0f, 0.4f, 0f);
+		GameObject head = Node(hips, "Head", 0f, 0.7f, 0f);
 		head.AddComponent<SphereCollider>().radius = 0.15f;
-		head.AddComponent<ImpactEffect>().fxType = FXManager.FXType.Spark;
 		driver.faces = new[] { Shape(head, "FaceNormal"), Shape(head, "FaceShock"), Shape(head, "FaceWince") };
-		driver.leftArmIK = Shape(spine, "LeftArm", -0.2f, 0.25f, 0f).AddComponent<Lookat>();
-		driver.rightArmIK = Shape(spine, "RightArm", 0.2f, 0.25f, 0f).AddComponent<Lookat>();
+		driver.leftArmIK = Shape(hips, "LeftArm", -0.2f, 0.55f, 0f).AddComponent<Lookat>();
+		driver.rightArmIK = Shape(hips, "RightArm", 0.2f, 0.55f, 0f).AddComponent<Lookat>();
 		driver.mainBody = body;
 		driver.driversHead = head.transform;
-		driver.dizzyStarsPrefab = DizzyStarsPrefab;
+		driver.dizzyStarsPrefab = dizzyStarsPrefab;
 		SetLayer(root, "Driver");
 		return root;
 	}
@@ -540,7 +509,6 @@ public static class Assets
 			{
 				new EffectsSet { effect = FXManager.FXType.Spark, sound = tree ? AudioManager.SoundType.NONE : AudioManager.SoundType.Crash, location = at.transform },
 			};
-			Shape(root, "Mesh");
 			SetLayer(root, layer);
 			return root;
 		});
@@ -558,24 +526,31 @@ public static class Assets
 				root.AddComponent<Rigidbody>().mass = 50f;
 				root.AddComponent<DisableCollisionWithOther>();
 			}
-			Shape(root, "Mesh");
 			SetLayer(root, layer);
 			return root;
 		});
+	}
+
+	/// <summary>A section with nothing beside the road: its points and the Road, 12 wide, on the Ground layer.</summary>
+	public static GameObject BareSection(string name, float length)
+	{
+		GameObject root = Node(null, name);
+		Node(root, "StartPoint");
+		Node(root, "EndPoint", 0f, 0f, length);
+		GameObject road = Shape(root, "Road", 0f, -0.5f, length / 2f);
+		road.transform.localScale = new Vector3(12f, 1f, length);
+		road.AddComponent<BoxCollider>();
+		SetLayer(road, "Ground");
+		// Last, so that in a scene its Awake finds the points.
+		root.AddComponent<WorldSection>();
+		return root;
 	}
 
 	static GameObject Section(string name, float length, System.Action<GameObject> fill)
 	{
 		return Host.Prefab(() =>
 		{
-			GameObject root = Node(null, name);
-			root.AddComponent<WorldSection>();
-			Node(root, "StartPoint");
-			Node(root, "EndPoint", 0f, 0f, length);
-			GameObject road = Shape(root, "Road", 0f, -0.5f, length / 2f);
-			road.transform.localScale = new Vector3(12f, 1f, length);
-			road.AddComponent<BoxCollider>();
-			SetLayer(road, "Ground");
+			GameObject root = BareSection(name, length);
 			fill(root);
 			return root;
 		});
@@ -616,16 +591,15 @@ public static class Assets
 		{
 			GameObject spawner = Shape(section, "CoinSpawner" + i, x, 1f, z + i * spacing);
 			DraranorCoinSpawner coins = spawner.AddComponent<DraranorCoinSpawner>();
-			coins.draranorCoin = CoinPrefab;
-			coins.shield = ShieldPrefab;
+			coins.draranorCoin = coinPrefab;
+			coins.shield = shieldPrefab;
 		}
 	}
 
-	/// <summary>Lights hidden on each enable and shown, blinking, once the player reaches the trigger.</summary>
+	/// <summary>Lights hidden on each enable and shown once the player reaches the trigger.</summary>
 	static void Show(GameObject section, string name, float triggerZ, float z)
 	{
 		GameObject lights = Node(section, name, 0f, 5f, z);
-		lights.AddComponent<BlinkObject>().objectToBlink = Shape(lights, "Lamp");
 		TriggerEnable trigger = Trigger(section, name + "Trigger", 0f, triggerZ, new Vector3(12f, 6f, 2f)).AddComponent<TriggerEnable>();
 		trigger.disableOnStart = true;
 		trigger.objectsToEnable = new[] { lights };
@@ -646,7 +620,7 @@ public static class Assets
 		}
 		Node(spawnerGo, "Vehicles");
 		TrafficSpawner spawner = spawnerGo.AddComponent<TrafficSpawner>();
-		spawner.vehiclePrefabs = TrafficPrefabs;
+		spawner.vehiclePrefabs = trafficPrefabs;
 		spawner.maxActiveVehicles = 2;
 		spawner.minSpawnDelay = 1.5f;
 		spawner.maxSpawnDelay = 3f;

@@ -18,10 +18,7 @@ public static class Scenes
 
 	static GameObject Obj(string name, Transform parent = null, float x = 0f, float y = 0f, float z = 0f)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.localPosition = new Vector3(x, y, z);
-		return go;
+		return Assets.Node(parent ? parent.gameObject : null, name, x, y, z);
 	}
 
 	static GameObject LookingAt(GameObject go, Vector3 target)
@@ -113,14 +110,8 @@ public static class Scenes
 
 	static void SplashScene()
 	{
-		GameObject splash = Obj("Splash");
-		splash.AddComponent<Animator>();
-		splash.AddComponent<Splash>().nextScene = 1;
-
-		Transform loading = Canvas("Loading");
-		loading.gameObject.AddComponent<LoadingObject>();
-		Img("Spinner", loading);
-
+		Obj("Splash").AddComponent<Splash>().nextScene = 1;
+		Obj("Loading").AddComponent<LoadingObject>();
 		Obj("GAv4").AddComponent<GoogleAnalyticsV4>();
 	}
 
@@ -140,7 +131,8 @@ public static class Scenes
 		Obj("StartPosition", null, 0f, 0.5f, roadStart);
 		LookingAt(Obj("CameraSpawnPosition", null, 0f, 5f, roadStart - 12f), new Vector3(0f, 1f, roadStart));
 		Cam("SkyCamera", Obj("Sky").transform);
-		StartSection();
+		// The section the road starts from; the WorldBuilder lays the rest after it.
+		Assets.BareSection("StartSection", 40f).transform.position = new Vector3(0f, 0f, roadStart - 10f);
 
 		// Managers. GameManager wakes first: it loads the save and makes the player's vehicle.
 		GameManager gm = Obj("GameManager").AddComponent<GameManager>();
@@ -205,36 +197,17 @@ public static class Scenes
 		sun.offset = new Vector3(10f, 40f, -10f);
 	}
 
-	/// <summary>The section the road starts from; the WorldBuilder lays the rest after it.</summary>
-	static void StartSection()
-	{
-		Transform s = Obj("StartSection", null, 0f, 0f, roadStart - 10f).transform;
-		Obj("StartPoint", s);
-		Obj("EndPoint", s, 0f, 0f, 40f);
-		GameObject road = Obj("Road", s, 0f, -0.5f, 20f);
-		road.layer = LayerMask.NameToLayer("Ground");
-		road.AddComponent<MeshRenderer>();
-		road.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 40f);
-		s.gameObject.AddComponent<WorldSection>();
-	}
-
 	static void Cutscene(GameObject frontendCamera)
 	{
 		Cutscene cutscene = Obj("Cutscene").AddComponent<Cutscene>();
 		cutscene.frontendCamera = frontendCamera;
 
-		GameObject wide = Obj("WideShot", cutscene.transform, 6f, 3f, 8f);
+		GameObject wide = Obj("WideShot", cutscene.transform);
 		wide.SetActive(false);
-		LookingAt(wide, new Vector3(0f, 1f, 0f));
-		wide.AddComponent<Camera>();
-
 		GameObject driver = Obj("DriverShot", cutscene.transform);
 		driver.SetActive(false);
-		Cam("Camera", driver.transform, 0.6f, 0.3f, 1.2f).transform.localRotation = Quaternion.Euler(0f, 210f, 0f);
-
-		GameObject road = Obj("RoadShot", cutscene.transform, 0f, 1f, -8f);
+		GameObject road = Obj("RoadShot", cutscene.transform);
 		road.SetActive(false);
-		road.AddComponent<Camera>();
 		road.AddComponent<Animator>();
 		AudioSource engine = road.AddComponent<AudioSource>();
 
@@ -276,7 +249,7 @@ public static class Scenes
 		Transform root = Ui("Root", s, false, true).transform;
 		Img("Image", Ui("Shield", root).transform);
 		Btn("Screenshot", root);
-		SpeedoNeedle needle = Ui("Needle", Img("Speedo", root).transform).AddComponent<SpeedoNeedle>();
+		SpeedoNeedle needle = Ui("Needle", root).AddComponent<SpeedoNeedle>();
 		needle.baseVelocity = 15f;
 		needle.peakVelocity = 45f;
 		needle.needleMin = 120f;

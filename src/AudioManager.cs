@@ -26,10 +26,14 @@ public class AudioManager : MonoBehaviour
 	{
 		public SoundType type;
 		public AudioClip clip;
-		public float volume = 1f;
 	}
 
 	const string soundEnabledKey = "SoundEnabled";
+
+	/// <summary>
+	/// Effects playing at once; the oldest is cut off when all are busy.
+	/// </summary>
+	const int voices = 8;
 
 	public static AudioManager instance;
 
@@ -37,12 +41,6 @@ public class AudioManager : MonoBehaviour
 
 	public AudioClip music;
 	public AudioClip outro;
-	public float musicVolume = 1f;
-
-	/// <summary>
-	/// Effects playing at once; the oldest is cut off when all are busy.
-	/// </summary>
-	public int voices = 8;
 
 	AudioSource musicSource;
 	AudioSource[] effectSources;
@@ -55,7 +53,7 @@ public class AudioManager : MonoBehaviour
 
 		musicSource = gameObject.AddComponent<AudioSource>();
 
-		effectSources = new AudioSource[Mathf.Max(1, voices)];
+		effectSources = new AudioSource[voices];
 		for (int i = 0; i < effectSources.Length; ++i)
 		{
 			GameObject voice = new GameObject("Voice" + i);
@@ -92,7 +90,6 @@ public class AudioManager : MonoBehaviour
 		source.transform.position = (at != null) ? at.position : transform.position;
 		source.spatialBlend = positional ? 1f : 0f;
 		source.clip = effect.clip;
-		source.volume = effect.volume;
 		source.loop = loop;
 		source.Play();
 	}
@@ -125,7 +122,6 @@ public class AudioManager : MonoBehaviour
 		}
 		musicSource.clip = clip;
 		musicSource.loop = loop;
-		musicSource.volume = musicVolume;
 		musicSource.Play();
 	}
 

@@ -6,6 +6,19 @@ using UnityEngine;
 /// </summary>
 public class Driver : MonoBehaviour
 {
+	/// <summary>
+	/// Added to the vehicle's last velocity when the driver is thrown forward.
+	/// </summary>
+	const float ejectForwardSpeed = 5f;
+	const float ejectUpSpeed = 5f;
+
+	/// <summary>
+	/// Below this speed the thrown body is at rest.
+	/// </summary>
+	const float restSpeed = 1f;
+	const float winceDuration = 0.5f;
+	const float bigHeadScale = 2.5f;
+
 	public enum FaceExpression
 	{
 		Normal,
@@ -30,26 +43,13 @@ public class Driver : MonoBehaviour
 	public GameObject[] faces = new GameObject[0];
 	public GameObject dizzyStarsPrefab;
 
-	/// <summary>
-	/// Added to the vehicle's last velocity when the driver is thrown forward.
-	/// </summary>
-	public float ejectForwardSpeed = 5f;
-	public float ejectUpSpeed = 5f;
-
-	public float restSpeed = 1f;
-	public float maxThrownTime = 8f;
-	public float winceDuration = 0.5f;
-	public float bigHeadScale = 2.5f;
-
 	public bool cliffed;
 	public bool starsCreated;
 
 	Rigidbody[] bodies;
 	FaceExpression expression = FaceExpression.Normal;
-	bool runStarted;
 	bool ejected;
 	float startZ;
-	float ejectTime;
 	Vector3 ejectPoint;
 
 	void Awake()
@@ -78,7 +78,6 @@ public class Driver : MonoBehaviour
 	void GameStarted()
 	{
 		startZ = mainBody.position.z;
-		runStarted = true;
 	}
 
 	void BigHead()
@@ -110,10 +109,7 @@ public class Driver : MonoBehaviour
 	{
 		for (int i = 0; i < faces.Length; ++i)
 		{
-			if (faces[i] != null)
-			{
-				faces[i].SetActive(i == (int)face);
-			}
+			faces[i].SetActive(i == (int)face);
 		}
 	}
 
@@ -130,11 +126,7 @@ public class Driver : MonoBehaviour
 
 		transform.parent = null;
 
-		Animator animator = GetComponent<Animator>();
-		if (animator != null)
-		{
-			animator.enabled = false;
-		}
+		GetComponent<Animator>().enabled = false;
 		leftArmIK.enabled = false;
 		rightArmIK.enabled = false;
 
@@ -150,14 +142,13 @@ public class Driver : MonoBehaviour
 		}
 
 		ejectPoint = mainBody.position;
-		ejectTime = Time.time;
 	}
 
 	void Update()
 	{
 		if (!ejected)
 		{
-			if (runStarted)
+			if (GameManager.gameStarted)
 			{
 				GameData.travelledDistance = Mathf.Max(0f, mainBody.position.z - startZ);
 			}
@@ -173,8 +164,8 @@ public class Driver : MonoBehaviour
 		GameData.thrownDistance = Vector3.Distance(ejectPoint, position);
 		GameData.thrownHeight = Mathf.Max(GameData.thrownHeight, position.y - ejectPoint.y);
 
-		// Rest needs no ground contact or gravity: drag slows the body under restSpeed, or time runs out.
-		if (mainBody.velocity.magnitude < restSpeed || Time.time - ejectTime > maxThrownTime)
+		// Rest needs no ground contact or gravity: drag or a hit slows the body under restSpeed.
+		if (mainBody.velocity.magnitude < restSpeed)
 		{
 			ComeToRest();
 		}
@@ -184,11 +175,8 @@ public class Driver : MonoBehaviour
 	{
 		starsCreated = true;
 
-		if (dizzyStarsPrefab != null)
-		{
-			GameObject stars = (GameObject)Instantiate(dizzyStarsPrefab, driversHead.position, Quaternion.identity);
-			stars.GetComponent<DizzyStars>().head = driversHead;
-		}
+		GameObject stars = (GameObject)Instantiate(dizzyStarsPrefab, driversHead.position, Quaternion.identity);
+		stars.GetComponent<DizzyStars>().head = driversHead;
 
 		// The End button may have shown Game Over already.
 		if (!GameManager.gameOver)

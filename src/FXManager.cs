@@ -22,7 +22,7 @@ public class FXManager : MonoBehaviour
 	/// <summary>
 	/// Copies kept per type; the oldest is played again when all are in use.
 	/// </summary>
-	public int copiesPerType = 4;
+	const int copiesPerType = 4;
 
 	ParticleSystem[][] copies;
 	int[] nextCopy;
@@ -47,15 +47,13 @@ public class FXManager : MonoBehaviour
 
 		if (copies[i] == null)
 		{
-			copies[i] = new ParticleSystem[Mathf.Max(1, copiesPerType)];
+			copies[i] = new ParticleSystem[copiesPerType];
 		}
 
 		ParticleSystem fx = copies[i][nextCopy[i]];
 		if (fx == null)
 		{
-			GameObject go = (GameObject)Instantiate(prefabs[i], position, rotation);
-			go.transform.parent = transform;
-			fx = go.GetComponent<ParticleSystem>();
+			fx = ((GameObject)Instantiate(prefabs[i])).GetComponent<ParticleSystem>();
 			copies[i][nextCopy[i]] = fx;
 		}
 		nextCopy[i] = (nextCopy[i] + 1) % copies[i].Length;

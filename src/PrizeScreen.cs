@@ -66,14 +66,6 @@ public class PrizeScreen : MonoBehaviour
 		useButton.interactable = true;
 	}
 
-	void Update()
-	{
-		if (Input.GetKeyDown(KeyCode.Escape) && backButton.interactable)
-		{
-			Back();
-		}
-	}
-
 	void Use()
 	{
 		AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.UI_Select);

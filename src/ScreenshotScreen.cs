@@ -19,6 +19,7 @@ public class ScreenshotScreen : MonoBehaviour
 	public ScreenShotCameraController cameraRig;
 
 	RectTransform preview;
+	readonly Vector3[] corners = new Vector3[4];
 
 	void Awake()
 	{
@@ -62,7 +63,6 @@ public class ScreenshotScreen : MonoBehaviour
 	/// </summary>
 	public Rect GetPreviewRect()
 	{
-		Vector3[] corners = new Vector3[4];
 		preview.GetWorldCorners(corners);
 		return new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
 	}

@@ -226,17 +226,12 @@ public class PlatformTests
 		Launch();
 		Transform hud = HUDManager.instance.transform;
 
-		// Start screen: frame rate line, blinking start glow, camera per orientation, sky faces, SDF coin.
+		// Start screen: frame rate line, blinking start glow, sky faces, SDF coin.
 		GameObject glow = hud.Find("StartScreen/StartButton/Glow").gameObject;
 		bool glowing = glow.activeSelf;
 		Harness.Run("wait 0.6");
 		Assert.NotEqual(glowing, glow.activeSelf);
 		Assert.Equal("FPS 30.00", Harness.Label("Line1"));
-		Transform front = GameObject.Find("FrontendCamera").transform;
-		Harness.Run("screen 1920 1080", "wait 0.1");
-		Assert.Equal((GameObject.Find("LandscapeView").transform.position, 45f), (front.position, front.GetComponent<Camera>().fieldOfView));
-		Harness.Run("screen 1080 1920", "wait 0.1");
-		Assert.Equal((GameObject.Find("PortraitView").transform.position, 60f), (front.position, front.GetComponent<Camera>().fieldOfView));
 		Assert.All(GameObject.Find("SkyboxCapture").GetComponentsInChildren<Camera>(true), face =>
 			Assert.True(face.targetTexture.width == 1024 && !face.gameObject.activeSelf));
 		SdfImage coin = hud.Find("Common/Coin").GetComponent<SdfImage>();

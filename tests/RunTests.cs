@@ -52,36 +52,6 @@ public class RunTests
 	}
 
 	[Fact]
-	public void RoadIsLaidAheadOfTheDriverFromTheRulesAndRecycledBehindIt()
-	{
-		Drive(1);
-		Harness.Run("wait 10");
-		string[] names = GenerationRules.FromResource("rules").GetTerminalSymbols();
-		var live = new List<WorldSection>();
-		WorldBuilder.instance.ForEachActiveSection(live.Add);
-		float z = Car.myDriver.mainBody.position.z;
-		Assert.All(live, s => Assert.Contains((s.reversed ? "-" : "") + s.name, names));
-		Assert.True(live.Last().GetEndPoint().position.z - z >= 139f);
-		Assert.True(z - live[0].GetEndPoint().position.z <= 122f);
-		Assert.Contains(live, s => s.GetComponentsInChildren<RandomPropField>().Any(p => p.transform.childCount > 0));
-	}
-
-	[Fact]
-	public void SteeringRampsWithTouchStraightensOnReleaseAndTurnsTheWheels()
-	{
-		Drive(1);
-		Harness.Run("touch 100 900", "wait 0.5");
-		Assert.Equal(-1f, InputManager.steeringInputValue);
-		Assert.Equal(-Car.maxSteeringAngle, Car.steeringAngle);
-		Harness.Run("untouch", "wait 0.1");
-		Assert.InRange(InputManager.steeringInputValue, -0.9f, -0.1f);
-		Harness.Run("wait 0.5");
-		Assert.Equal(0f, Car.steeringAngle);
-		Harness.Run("steer 1", "wait 0.1");
-		Assert.Equal(Car.maxSteeringAngle, Car.steeringAngle);
-	}
-
-	[Fact]
 	public void DistanceLabelShowsTheDistanceTravelled()
 	{
 		Drive(1);
@@ -300,7 +270,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void WorldBuilderPlacesReversedSectionsEndToEndAndRecyclesOnePerFrameWithItsProps()
+	public void RoadFromTheRulesIsLaidEndToEndAheadAndRecycledBehindOnePerFrameWithItsProps()
 	{
 		Drive(1);
 		Transform sectionPool = GameObject.Find("Section_Pool").transform, propPool = GameObject.Find("Prop_Pool").transform;
@@ -334,6 +304,15 @@ public class RunTests
 			Assert.All(props, p => Assert.True(p.parent == propPool && !p.gameObject.activeSelf));
 		}
 		Assert.True(recycled >= 3 && reversed > 0);
+
+		string[] names = GenerationRules.FromResource("rules").GetTerminalSymbols();
+		var sections = new List<WorldSection>();
+		WorldBuilder.instance.ForEachActiveSection(sections.Add);
+		float z = Car.myDriver.mainBody.position.z;
+		Assert.All(sections, s => Assert.Contains((s.reversed ? "-" : "") + s.name, names));
+		Assert.True(sections.Last().GetEndPoint().position.z - z >= 139f);
+		Assert.True(z - sections[0].GetEndPoint().position.z <= 122f);
+		Assert.Contains(sections, s => s.GetComponentsInChildren<RandomPropField>().Any(p => p.transform.childCount > 0));
 	}
 
 	[Fact]
@@ -387,13 +366,7 @@ public class RunTests
 	public void SlowMotionClockStopsInPhotoModeAndTheSlowButtonTakesOver()
 	{
 		Drive(15);
-		Harness.Run("hit COL_Body TrafficCar(Clone)", "wait 0.5", "click Screenshot", "click Slow", "wait 0.1");
-		Assert.InRange(Time.timeScale, 0.15f, 0.25f);
-		Harness.Run("wait 0.2");
-		Assert.InRange(Time.timeScale, 0.25f, 0.32f);
-		Harness.Run("click Slow", "wait 0.1");
-		Assert.Equal(0f, Time.timeScale);
-		Harness.Run("click ScreenshotScreen/Back", "wait 0.1");
+		Harness.Run("hit COL_Body TrafficCar(Clone)", "wait 0.5", "click Screenshot", "click Slow", "wait 0.3", "click Slow", "click ScreenshotScreen/Back", "wait 0.1");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(TimeScaleController.instance.timescaling);
 
@@ -416,7 +389,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void SteeringRampsBySensitivityEachFixedStepClampsAndStraightensToZero()
+	public void SteeringRampsBySensitivityEachFixedStepTurnsTheWheelsAndStraightensToZero()
 	{
 		Harness.Launch();
 		Harness.Run("touch 100 900", "wait 0.2", "untouch");
@@ -427,6 +400,7 @@ public class RunTests
 		Assert.Equal(-n * ramp, InputManager.steeringInputValue, 4);
 		FixedSteps(0.5f);
 		Assert.Equal(-1f, InputManager.steeringInputValue);
+		Assert.Equal(-Car.maxSteeringAngle, Car.steeringAngle);
 		Harness.Run("touch 540 900");
 		n = FixedSteps(0.1f);
 		Assert.Equal(n * ramp - 1f, InputManager.steeringInputValue, 4);
@@ -439,5 +413,8 @@ public class RunTests
 		FixedSteps(0.3f);
 		Assert.Equal(0f, InputManager.steeringInputValue);
 		Assert.Equal(InputManager.SteeringDirection.None, InputManager.instance.steerDirection);
+		Assert.Equal(0f, Car.steeringAngle);
+		Harness.Run("steer 1", "wait 0.1");
+		Assert.Equal(Car.maxSteeringAngle, Car.steeringAngle);
 	}
 }

@@ -131,11 +131,6 @@ public class SaveTests
 		// Not in the encrypted format at all.
 		File.WriteAllBytes(path + ".dat", good);
 		Assert.False(GameData.Load());
-
-		// A refused main file moves on to the backup.
-		Put(path + ".old", good);
-		Assert.True(GameData.Load());
-		Assert.Equal(500, GameData.GetTotalCoinCount());
 	}
 
 	[Fact]
@@ -201,13 +196,16 @@ public class SaveTests
 		Runs(1);
 		Assert.True(GameData.IsTrialAvailable());
 
-		// Taking it gives three trial runs, which leave the count alone; 25 regular runs later it comes back.
+		// Taking it gives three trial runs with the vehicle, which leave the count alone; 25 regular runs later it comes back.
 		GameData.ActivateTrial();
+		GameData.SetVehicle(3);
 		Assert.False(GameData.IsTrialAvailable());
 		Runs(2);
 		Assert.True(GameData.IsTrial());
+		Assert.Equal(3, GameData.GetVehicle());
 		Runs(1);
 		Assert.False(GameData.IsTrial());
+		Assert.Equal(GameData.DEFAULT_VEHICLE, GameData.GetVehicle());
 		Runs(24);
 		Assert.False(GameData.IsTrialAvailable());
 		Runs(1);

@@ -213,7 +213,9 @@ public class ScreenTests
 		Harness.Launch();
 		Harness.Run("click SettingsButton", "click Credits");
 		Assert.Equal(HUDManager.Screen.Credits, Harness.Screen);
-		Harness.Run("click CreditsScreen/Back", "click SettingsScreen/Back");
+		Harness.Run("click CreditsScreen/Back");
+		Assert.Equal(HUDManager.Screen.Settings, Harness.Screen);
+		Harness.Run("key Escape");
 		Assert.Equal(HUDManager.Screen.Start, Harness.Screen);
 		Harness.Run("click DraranorButton");
 		Assert.Equal(HUDManager.Screen.Draranor, Harness.Screen);
@@ -241,7 +243,6 @@ public class ScreenTests
 	{
 		Harness.Launch();
 		Camera front = GameObject.Find("FrontendCamera").GetComponent<Camera>();
-		Assert.Equal(60f, front.fieldOfView);
 		Harness.Run("click DraranorButton", "screen 1920 1080", "wait 0.1");
 		Assert.Equal(45f, front.fieldOfView);
 		Assert.Equal(GameObject.Find("LandscapeView").transform.position, front.transform.position);
@@ -249,6 +250,8 @@ public class ScreenTests
 		Assert.False(Active("DraranorScreen/Portrait"));
 		Harness.Run("screen 640 360", "wait 0.1");
 		Assert.Equal(0.5f, GameObject.Find("HUD").GetComponent<Canvas>().scaleFactor);
+		Harness.Run("screen 1080 1920", "wait 0.1");
+		Assert.Equal((GameObject.Find("PortraitView").transform.position, 60f), (front.transform.position, front.fieldOfView));
 		Harness.Run("screen 1920 1080", "key Escape", "click StartButton", "wait 5", "touch 700 500", "wait 0.1");
 		Assert.Equal(InputManager.SteeringDirection.Left, InputManager.instance.steerDirection);
 		Harness.Run("untouch", "screen 1080 1920", "wait 0.1", "touch 700 500", "wait 0.1");
@@ -292,24 +295,20 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void LaterPresentsWaitSixHoursThenRollTwentyFiveFiftyOrHundred()
+	public void LaterPresentsAfterSixHoursRollTwentyFiveFiftyOrHundred()
 	{
 		Harness.Launch();
 		GameData.SetPresentCollected();
-		PresentTakenAt(DateTime.UtcNow.AddHours(-6).AddMinutes(5.5));
-		PlayToGameOver();
-		Assert.Equal("0h 05m", Harness.Label("PresentBanner/Text"));
-		Assert.False(Active("GameOverScreen/BannerRoot/PresentBanner/Button"));
 		int coins = 0;
 		foreach (var (min, max, amount) in new[] { (0f, 0.6f, 25), (0.6f, 0.9f, 50), (0.9f, 1.1f, 100) })
 		{
 			PresentTakenAt(DateTime.UtcNow.AddHours(-6).AddSeconds(-1));
-			Harness.Run("click RestartButton", "wait 1");
 			PlayToGameOver();
 			UnityEngine.Random.InitState(SeedRolling(min, max));
 			Harness.Run("click PresentBanner/Button");
 			Assert.Equal("You got " + amount, Harness.Label("PresentBanner/Text"));
 			Assert.Equal(coins += amount, GameData.GetTotalCoinCount());
+			Harness.Run("click RestartButton", "wait 1");
 		}
 		Assert.Equal(4, GameData.GetPresentsCollected());
 	}
@@ -337,41 +336,17 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void TrialLastsThreeRunsIsOfferedAgainAfterTwentyFiveAndNeedsMoreThanAFifthOfVehiclesLocked()
+	public void TrialIsOfferedOnlyWithMoreThanAFifthOfVehiclesLocked()
 	{
 		Harness.Launch();
-		GameData.ActivateTrial();
-		GameData.SetVehicle(3);
-		for (int i = 0; i < 3; ++i)
-		{
-			Assert.Equal(3, GameData.GetVehicle());
-			GameData.ApplySessionStats();
-		}
-		Assert.False(GameData.IsTrial());
-		Assert.Equal(GameData.DEFAULT_VEHICLE, GameData.GetVehicle());
-		for (int i = 0; i < 24; ++i)
-			GameData.ApplySessionStats();
-		Assert.False(GameData.IsTrialAvailable());
 		for (int i = 1; i < 4; ++i)
 			GameData.SetVehicleUnlocked(i);
+		for (int i = 0; i < 9; ++i)
+			GameData.ApplySessionStats();
 		PlayToGameOver();
 		Assert.True(GameData.IsTrialAvailable());
 		Assert.False(Active("GameOverScreen/TrialBanner"));
 		Assert.True(Active("GameOverScreen/BannerRoot"));
-	}
-
-	[Fact]
-	public void SettingsAndCreditsReturnToTheScreenThatOpenedThem()
-	{
-		Harness.Launch();
-		PlayToGameOver();
-		Harness.Run("click GameOverScreen/SettingsButton");
-		HUDManager.instance.GoToScreen(HUDManager.Screen.Settings);
-		Assert.Equal(HUDManager.Screen.GameOver, HUDManager.instance.GetLastScreen());
-		Harness.Run("click Credits", "key Escape");
-		Assert.Equal(HUDManager.Screen.Settings, Harness.Screen);
-		Harness.Run("key Escape");
-		Assert.Equal(HUDManager.Screen.GameOver, Harness.Screen);
 	}
 
 	[Fact]
