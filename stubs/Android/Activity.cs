@@ -30,7 +30,7 @@ namespace StandIns.Java
 
 		public string getPackageName()
 		{
-			return string.IsNullOrEmpty(Application.bundleIdentifier) ? "app" : Application.bundleIdentifier;
+			return Application.bundleIdentifier;
 		}
 
 		/// <summary>The folder in the setting GAME_DATA_DIR, else one in the temp folder; made when missing.</summary>

@@ -1,68 +1,22 @@
-// Stand-in for Unity's animation and particles: animators keep their parameters and the state last
-// played, particle systems keep their playing state and particle count; nothing is animated.
+// Stand-in for Unity's animation and particles: animators keep the triggers set and the state last
+// played, particle systems keep their playing state and velocity curves; nothing is animated.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public struct AnimatorStateInfo
-	{
-		internal string name;
-		public float normalizedTime { get; internal set; }
-
-		public bool IsName(string name)
-		{
-			return this.name == name;
-		}
-	}
-
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
+		readonly HashSet<string> triggers = new HashSet<string>();
+		readonly Dictionary<int, string> states = new Dictionary<int, string>();
 
 		public void SetTrigger(string name)
 		{
-			bools[name] = true;
+			triggers.Add(name);
 		}
 
-		public void ResetTrigger(string name)
+		public void Play(string stateName, int layer, float normalizedTime)
 		{
-			bools[name] = false;
-		}
-
-		public void SetBool(string name, bool value)
-		{
-			bools[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			bool b;
-			return bools.TryGetValue(name, out b) && b;
-		}
-
-		public void SetFloat(string name, float value)
-		{
-			floats[name] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			float f;
-			return floats.TryGetValue(name, out f) ? f : 0f;
-		}
-
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			states[layer < 0 ? 0 : layer] = new AnimatorStateInfo { name = stateName, normalizedTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime };
-		}
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			AnimatorStateInfo s;
-			states.TryGetValue(layerIndex, out s);
-			return s;
+			states[layer < 0 ? 0 : layer] = stateName;
 		}
 	}
 
@@ -70,13 +24,7 @@ namespace UnityEngine
 	{
 		public struct MinMaxCurve
 		{
-			public float constantMin;
 			public float constantMax;
-
-			public MinMaxCurve(float constant)
-			{
-				constantMin = constantMax = constant;
-			}
 		}
 
 		public struct VelocityOverLifetimeModule
@@ -96,33 +44,27 @@ namespace UnityEngine
 		MinMaxCurve[] velocity = new MinMaxCurve[3];
 
 		public bool isPlaying { get; private set; }
-		public int particleCount { get; private set; }
 
 		public VelocityOverLifetimeModule velocityOverLifetime
 		{
 			get { return new VelocityOverLifetimeModule(this); }
 		}
 
-		public void Play(bool withChildren = true)
+		public void Play()
 		{
-			foreach (ParticleSystem p in Systems(withChildren))
-				p.isPlaying = true;
+			SetPlaying(true);
 		}
 
-		public void Stop(bool withChildren = true)
+		public void Stop()
 		{
-			foreach (ParticleSystem p in Systems(withChildren))
-				p.isPlaying = false;
+			SetPlaying(false);
 		}
 
-		public void Emit(int count)
+		/// <summary>Play and Stop reach the child systems too.</summary>
+		void SetPlaying(bool playing)
 		{
-			particleCount += count;
-		}
-
-		ParticleSystem[] Systems(bool withChildren)
-		{
-			return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+			foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true))
+				p.isPlaying = playing;
 		}
 	}
 }

@@ -1,18 +1,10 @@
-// Stand-in for Unity's event system: the pointer event types and handler interfaces that UI
-// components implement; input is delivered by whoever calls the handlers.
+// Stand-in for Unity's event system: the current event system, the pointer event data and the
+// handler interfaces that UI components implement; input is delivered by whoever calls the handlers.
 namespace UnityEngine.EventSystems
 {
-	public class UIBehaviour : MonoBehaviour
+	public class EventSystem : MonoBehaviour
 	{
-		public virtual bool IsActive()
-		{
-			return isActiveAndEnabled;
-		}
-	}
-
-	public class EventSystem : UIBehaviour
-	{
-		public static EventSystem current { get; set; }
+		public static EventSystem current { get; private set; }
 
 		void OnEnable()
 		{
@@ -21,39 +13,20 @@ namespace UnityEngine.EventSystems
 		}
 	}
 
-	public class BaseEventData
+	public class PointerEventData
 	{
-		public readonly EventSystem eventSystem;
-
-		public BaseEventData(EventSystem eventSystem)
-		{
-			this.eventSystem = eventSystem;
-		}
-	}
-
-	public class PointerEventData : BaseEventData
-	{
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+		public PointerEventData(EventSystem eventSystem)
 		{
 		}
 	}
 
-	public interface IEventSystemHandler
-	{
-	}
-
-	public interface IPointerDownHandler : IEventSystemHandler
+	public interface IPointerDownHandler
 	{
 		void OnPointerDown(PointerEventData eventData);
 	}
 
-	public interface IPointerUpHandler : IEventSystemHandler
+	public interface IPointerUpHandler
 	{
 		void OnPointerUp(PointerEventData eventData);
-	}
-
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick(PointerEventData eventData);
 	}
 }

@@ -6,11 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	[Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum ForceMode { Force = 0, Impulse = 1 }
 
 	public class Rigidbody : Component
 	{
@@ -20,16 +16,10 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
 		public bool detectCollisions { get; set; } = true;
 		public float maxAngularVelocity { get; set; } = 7f;
 		public Vector3 centerOfMass { get; set; }
-		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-		public RigidbodyConstraints constraints { get; set; }
-		public RigidbodyInterpolation interpolation { get; set; }
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public Vector3 position { get { return transform.position; } }
 		bool sleeping;
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -37,37 +27,22 @@ namespace UnityEngine
 			if (isKinematic)
 				return;
 			sleeping = false;
-			float step = Time.fixedDeltaTime;
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force * (step / mass); break;
-				case ForceMode.Acceleration: velocity += force * step; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
+			velocity += Change(force, mode);
 		}
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { AddForce(force, mode); }
-		public void AddExplosionForce(float force, Vector3 position, float radius, float upwards = 0f, ForceMode mode = ForceMode.Force)
-		{
-			Vector3 away = transform.position - position;
-			if (away.magnitude <= radius)
-				AddForce((away.normalized + Vector3.up * upwards).normalized * force * (1f - away.magnitude / Math.Max(radius, 0.0001f)), mode);
-		}
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
 			if (isKinematic)
 				return;
-			angularVelocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? torque / (mode == ForceMode.Impulse ? mass : 1f) : torque * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1f);
+			angularVelocity += Change(transform.TransformDirection(torque), mode);
 		}
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
-		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
+
+		/// <summary>The velocity change that a force (over one fixed step) or an impulse makes.</summary>
+		Vector3 Change(Vector3 amount, ForceMode mode)
+		{
+			return mode == ForceMode.Impulse ? amount / mass : amount * (Time.fixedDeltaTime / mass);
+		}
 
 		internal void Step(float dt)
 		{
@@ -75,26 +50,25 @@ namespace UnityEngine
 				return;
 			velocity *= Mathf.Clamp01(1f - drag * dt);
 			angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
-			if (angularVelocity.magnitude > maxAngularVelocity)
-				angularVelocity = angularVelocity.normalized * maxAngularVelocity;
+			float spin = angularVelocity.magnitude;
+			if (spin > maxAngularVelocity)
+			{
+				angularVelocity *= maxAngularVelocity / spin;
+				spin = maxAngularVelocity;
+			}
 			transform.position += velocity * dt;
-			float angle = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
+			float angle = spin * dt * Mathf.Rad2Deg;
 			if (angle > 0f)
-				transform.rotation = Quaternion.AngleAxis(angle, angularVelocity.normalized) * transform.rotation;
+				transform.rotation = Quaternion.AngleAxis(angle, angularVelocity) * transform.rotation;
 		}
 	}
-
-	public class PhysicMaterial : Object { public float bounciness { get; set; } public float dynamicFriction { get; set; } public float staticFriction { get; set; } }
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponentsInParent<Rigidbody>(true).FirstOrDefault(); } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public Vector3 ClosestPoint(Vector3 position) { return transform.position; }
 		internal virtual bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
 		{
 			distance = 0f;
@@ -114,8 +88,9 @@ namespace UnityEngine
 				float half = Mathf.Abs(size[i]) * 0.5f;
 				if (Mathf.Abs(ld[i]) < 1e-8f)
 				{
+					// Parallel to this pair of faces: a miss when outside them.
 					if (Mathf.Abs(lo[i]) > half)
-						break;
+						far = float.NegativeInfinity;
 					continue;
 				}
 				float t1 = (-half - lo[i]) / ld[i], t2 = (half - lo[i]) / ld[i];
@@ -147,7 +122,7 @@ namespace UnityEngine
 		internal override bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
 		{
 			Vector3 c = transform.TransformPoint(center), s = transform.lossyScale;
-			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
 			float along = Vector3.Dot(c - origin, dir), gap = (c - origin - dir * along).sqrMagnitude;
 			distance = along - Mathf.Sqrt(Mathf.Max(r * r - gap, 0f));
 			normal = (origin + dir * distance - c).normalized;
@@ -167,29 +142,15 @@ namespace UnityEngine
 			return IntersectBox(center, size, origin, dir, out distance, out normal);
 		}
 	}
-	public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
-
-	public struct JointSpring { public float spring; public float damper; public float targetPosition; }
-	public struct WheelFrictionCurve { public float extremumSlip; public float extremumValue; public float asymptoteSlip; public float asymptoteValue; public float stiffness; }
 	public struct WheelHit
 	{
-		public Collider collider;
-		public Vector3 point, normal, forwardDir, sidewaysDir;
-		public float force, forwardSlip, sidewaysSlip;
+		public Vector3 point;
 	}
 
 	/// <summary>Grounded unless the host says otherwise; its pose is its transform's.</summary>
 	public class WheelCollider : Collider
 	{
 		public float radius { get; set; } = 0.5f;
-		public float suspensionDistance { get; set; } = 0.3f;
-		public JointSpring suspensionSpring { get; set; }
-		public WheelFrictionCurve forwardFriction { get; set; }
-		public WheelFrictionCurve sidewaysFriction { get; set; }
-		public float mass { get; set; } = 20f;
-		public float wheelDampingRate { get; set; } = 0.25f;
-		public float forceAppPointDistance { get; set; }
-		public Vector3 center { get; set; }
 		public float motorTorque { get; set; }
 		public float brakeTorque { get; set; }
 		public float steerAngle { get; set; }
@@ -209,10 +170,9 @@ namespace UnityEngine
 		}
 		public bool GetGroundHit(out WheelHit hit)
 		{
-			hit = new WheelHit { point = transform.position - transform.up * radius, normal = Vector3.up, forwardDir = transform.forward, sidewaysDir = transform.right };
+			hit = new WheelHit { point = transform.position - transform.up * radius };
 			return isGrounded;
 		}
-		public void ConfigureVehicleSubsteps(float speedThreshold, int stepsBelowThreshold, int stepsAboveThreshold) { }
 	}
 
 	public struct ContactPoint
@@ -220,19 +180,16 @@ namespace UnityEngine
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public Collider thisCollider { get; internal set; }
-		public Collider otherCollider { get; internal set; }
 	}
 
-	/// <summary>A contact as seen from one side: the other collider, its body and the relative velocity.</summary>
+	/// <summary>A contact as seen from one side: the other collider and the relative velocity.</summary>
 	public class Collision
 	{
 		public Collider collider { get; }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 		public Vector3 relativeVelocity { get; }
 		public ContactPoint[] contacts { get; }
-		public Vector3 impulse { get { return relativeVelocity * (rigidbody != null ? rigidbody.mass : 1f); } }
 
 		public Collision(Collider self, Collider other)
 		{
@@ -243,7 +200,7 @@ namespace UnityEngine
 			Vector3 a = self.transform.position, b = other.transform.position;
 			// The normal points at this side, against the way it ran into the other.
 			Vector3 normal = relativeVelocity.sqrMagnitude > 0f ? -relativeVelocity.normalized : (a - b).sqrMagnitude > 0f ? (a - b).normalized : Vector3.up;
-			contacts = new[] { new ContactPoint { point = (a + b) * 0.5f, normal = normal, thisCollider = self, otherCollider = other } };
+			contacts = new[] { new ContactPoint { point = (a + b) * 0.5f, normal = normal, thisCollider = self } };
 		}
 	}
 
@@ -253,32 +210,25 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-		public static bool queriesHitTriggers { get; set; } = true;
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(origin, direction, out _, maxDistance, layerMask); }
-		/// <summary>The nearest enabled collider of the mask's layers that the ray meets within maxDistance.</summary>
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction query = QueryTriggerInteraction.UseGlobal)
+		/// <summary>The nearest enabled collider of the mask's layers (triggers too) that the ray meets within maxDistance.</summary>
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = default(RaycastHit);
 			if (direction.sqrMagnitude == 0f)
 				return false;
 			Vector3 dir = direction.normalized;
-			bool hitTriggers = query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
 			foreach (var c in Object.FindObjectsOfType<Collider>())
-				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (hitTriggers || !c.isTrigger)
+				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0
 					&& c.Intersect(origin, dir, out float d, out Vector3 n) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
 					hitInfo = new RaycastHit { collider = c, distance = d, point = origin + dir * d, normal = n };
 			return hitInfo.collider != null;
 		}
 		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
 	}
 
@@ -290,13 +240,15 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
 			foreach (var n in layerNames)
-				if (NameToLayer(n) >= 0)
-					mask |= 1 << NameToLayer(n);
+			{
+				int layer = NameToLayer(n);
+				if (layer >= 0)
+					mask |= 1 << layer;
+			}
 			return mask;
 		}
 	}

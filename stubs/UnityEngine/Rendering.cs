@@ -7,9 +7,9 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -40,7 +40,7 @@ namespace UnityEngine
 			float h = Mathf.Max(1, targetTexture != null ? targetTexture.height : Screen.height);
 			Vector3 local = new Vector3((2f * position.x / w - 1f) * tan * w / h, (2f * position.y / h - 1f) * tan, 1f);
 			Vector3 dir = transform.rotation * local;
-			return new Ray(transform.position + dir * nearClipPlane, dir.normalized);
+			return new Ray(transform.position + dir * nearClipPlane, dir);
 		}
 	}
 
@@ -66,11 +66,6 @@ namespace UnityEngine
 		{
 			positions[index] = position;
 		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return positions[index];
-		}
 	}
 
 	public class Mesh : Object
@@ -84,12 +79,6 @@ namespace UnityEngine
 		public static void SetGlobalColor(string name, Color color)
 		{
 			globalColors[name] = color;
-		}
-
-		public static Color GetGlobalColor(string name)
-		{
-			Color c;
-			return globalColors.TryGetValue(name, out c) ? c : new Color(0, 0, 0, 0);
 		}
 	}
 
@@ -199,11 +188,10 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot };
+			return new Sprite { texture = texture, rect = rect };
 		}
 	}
 

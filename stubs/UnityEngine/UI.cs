@@ -54,17 +54,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The pivot's offset from the anchor reference point in the parent's rect.</summary>
-		public Vector2 anchoredPosition
-		{
-			get { return (Vector2)localPosition - AnchorPoint(); }
-			set
-			{
-				Vector2 a = AnchorPoint() + value;
-				localPosition = new Vector3(a.x, a.y, localPosition.z);
-			}
-		}
-
 		/// <summary>Bottom-left, top-left, top-right and bottom-right corners of the rect in world space.</summary>
 		public void GetWorldCorners(Vector3[] fourCornersArray)
 		{
@@ -76,16 +65,6 @@ namespace UnityEngine
 			fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
 			fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
 			fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-		}
-
-		Vector2 AnchorPoint()
-		{
-			var p = parent as RectTransform;
-			if (p == null)
-				return Vector2.zero;
-			Rect r = p.rect;
-			Vector2 anchor = anchorMin + Vector2.Scale(anchorMax - anchorMin, pivot);
-			return r.min + Vector2.Scale(anchor, r.size);
 		}
 	}
 }
@@ -101,16 +80,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
 		}
 
 		public void Invoke()
@@ -130,9 +99,6 @@ namespace UnityEngine.UI
 		readonly List<Vector2> uv0 = new List<Vector2>();
 		readonly List<Vector2> uv1 = new List<Vector2>();
 		readonly List<int> indices = new List<int>();
-
-		public int currentVertCount { get { return positions.Count; } }
-		public int currentIndexCount { get { return indices.Count; } }
 
 		public void Clear()
 		{
@@ -165,7 +131,7 @@ namespace UnityEngine.UI
 	}
 
 	[RequireComponent(typeof(RectTransform))]
-	public class Graphic : UIBehaviour
+	public class Graphic : MonoBehaviour
 	{
 		Color graphicColor = Color.white;
 		bool dirty = true;
@@ -237,7 +203,7 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		Sprite imageSprite, overriding;
+		Sprite imageSprite;
 		float fill = 1f;
 		bool keepAspect;
 
@@ -249,8 +215,7 @@ namespace UnityEngine.UI
 
 		public Sprite overrideSprite
 		{
-			get { return overriding != null ? overriding : imageSprite; }
-			set { overriding = value; SetVerticesDirty(); }
+			get { return imageSprite; }
 		}
 
 		public float fillAmount
@@ -266,7 +231,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Selectable : UIBehaviour
+	public class Selectable : MonoBehaviour
 	{
 		public bool interactable { get; set; } = true;
 
@@ -276,18 +241,18 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		public class ButtonClickedEvent : UnityEvent
 		{
 		}
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
 		/// <summary>A click reaches the listeners only on an active, enabled and interactable button.</summary>
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (IsActive() && IsInteractable())
+			if (isActiveAndEnabled && IsInteractable())
 				onClick.Invoke();
 		}
 	}
