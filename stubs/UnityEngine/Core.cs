@@ -392,7 +392,7 @@ namespace UnityEngine
 				bool engineType = t.Assembly == engine;
 				foreach (var f in t.GetFields(Flags))
 				{
-					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType))
+					if (f.IsInitOnly || f.IsLiteral || f.GetCustomAttribute<NonSerializedAttribute>() != null || typeof(Delegate).IsAssignableFrom(f.FieldType))
 						continue;
 					if (!engineType && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
 						continue;
@@ -437,7 +437,7 @@ namespace UnityEngine
 			}
 			if (value.GetType().IsValueType)
 				return value;
-			if (value.GetType().IsSerializable || value.GetType().GetCustomAttribute<SerializableAttribute>() != null)
+			if (value.GetType().GetCustomAttribute<SerializableAttribute>() != null)
 			{
 				var copy = Activator.CreateInstance(value.GetType(), true);
 				CopyFields(value, copy, map);
