@@ -14,7 +14,7 @@ using UnityEngine.UI;
 public static class Program
 {
 	const float frame = 1f / 30f;
-	const string usage = "commands: wait S, click NAME|PATH, key KEY, steer V, touch X Y, untouch, hit A B, screen W H, pause, resume, show, quit";
+	const string usage = "commands: wait S, click NAME|PATH, key KEY, steer V, touch X Y [FINGER], untouch [FINGER], hit A B, screen W H, pause, resume, show, quit";
 
 	static readonly List<MonoBehaviour> held = new List<MonoBehaviour>();
 
@@ -106,12 +106,16 @@ public static class Program
 				Host.SetAxis("Horizontal", Mathf.Clamp(x, -1f, 1f));
 				return "";
 			case "touch":
-				if (!Args(args, 2, out bad) || !Number(args[0], out x) || !Number(args[1], out y))
-					return bad ?? "bad touch position: " + string.Join(" ", args);
-				Host.Touch(x, y);
+				if (args.Length < 2 || args.Length > 3)
+					return "usage: touch X Y [FINGER]";
+				if (!Number(args[0], out x) || !Number(args[1], out y) || !Finger(args, 2, out int finger))
+					return "bad touch position or finger: " + string.Join(" ", args);
+				Host.Touch(x, y, finger);
 				return "";
 			case "untouch":
-				Host.Untouch();
+				if (args.Length > 1 || !Finger(args, 0, out finger))
+					return "usage: untouch [FINGER]";
+				Host.Untouch(args.Length == 0 ? -1 : finger);
 				foreach (MonoBehaviour b in held.ToArray())
 					Release(b);
 				return "";
@@ -148,6 +152,13 @@ public static class Program
 	{
 		error = args.Length == count ? null : "expected " + count + " argument" + (count > 1 ? "s" : "") + " (" + usage + ")";
 		return error == null;
+	}
+
+	/// <summary>The optional finger number at args[index]; finger 0 when it is not given.</summary>
+	static bool Finger(string[] args, int index, out int finger)
+	{
+		finger = 0;
+		return args.Length <= index || (int.TryParse(args[index], NumberStyles.None, CultureInfo.InvariantCulture, out finger));
 	}
 
 	static bool Number(string s, out float value)

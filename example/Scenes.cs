@@ -230,7 +230,9 @@ public static class Scenes
 		common.AddComponent<CommonScreen>();
 		Label("Distance", common.transform);
 		Label("DriverDistance", common.transform, "", false);
-		Label("Text", Ui("Coin", common.transform).AddComponent<SdfImage>().transform);
+		SdfImage coin = Ui("Coin", common.transform).AddComponent<SdfImage>();
+		coin.sprite = Icon("Coin");
+		Label("Text", coin.transform);
 
 		// The screens, in HUDManager's order, all hidden until shown.
 		Transform s = Page("StartScreen", hud);

@@ -235,7 +235,6 @@ public class PlatformTests
 		Assert.All(GameObject.Find("SkyboxCapture").GetComponentsInChildren<Camera>(true), face =>
 			Assert.True(face.targetTexture.width == 1024 && !face.gameObject.activeSelf));
 		SdfImage coin = hud.Find("Common/Coin").GetComponent<SdfImage>();
-		coin.sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));
 		Harness.Run("wait 0.1");
 		object mesh = typeof(Graphic).GetField("mesh", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(coin);
 		var band = (List<Vector2>)typeof(VertexHelper).GetField("uv1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mesh);
@@ -248,16 +247,12 @@ public class PlatformTests
 		Assert.Equal(30f, yaw.localEulerAngles.y, 3);
 		Assert.Equal(10f, tilt.localEulerAngles.x, 3);
 		float turned = stand.eulerAngles.y;
-		Host.SetAxis("Mouse X", 1f);
-		Host.SetAxis("Mouse Y", 1f);
-		Harness.Run("touch 500 900", "wait 0.5", "untouch");
-		Assert.Equal(7.5f, Mathf.DeltaAngle(turned, stand.eulerAngles.y), 2);
+		Harness.Run("touch 500 900", "wait 0.2", "touch 700 800", "wait 0.5", "untouch");
+		Assert.Equal(10.5f, Mathf.DeltaAngle(turned, stand.eulerAngles.y), 2);
 		Assert.True(yaw.localEulerAngles.y > 50f);
-		Assert.InRange(Mathf.DeltaAngle(10f, tilt.localEulerAngles.x), -30f, -1f);
+		Assert.InRange(Mathf.DeltaAngle(10f, tilt.localEulerAngles.x), 1f, 30f);
 		Transform view = GameObject.Find("Main Camera").transform, light = GameObject.Find("CameraLight").transform;
 		Assert.Equal((view.position, view.rotation), (light.position, light.rotation));
-		Host.SetAxis("Mouse X", 0f);
-		Host.SetAxis("Mouse Y", 0f);
 		Harness.Run("click Back", "wait 1");
 
 		// A run: camera shake, arms on the wheel, sun over the car, speedo, steering hint, shield bob.
@@ -286,9 +281,7 @@ public class PlatformTests
 		Harness.Run("click Screenshot", "wait 0.1");
 		Transform dial = hud.Find("ScreenshotScreen/RollDial");
 		dial.gameObject.SetActive(true);
-		Host.Touch(100f, 100f, 0);
-		Host.Touch(200f, 300f, 1);
-		Harness.Run("wait 0.04", "untouch");
+		Harness.Run("touch 100 100", "touch 200 300 1", "wait 0.04", "untouch");
 		dial.gameObject.SetActive(false);
 		Assert.Equal(Mathf.Atan2(-200f, -100f), Mathf.DeltaAngle(0f, dial.localEulerAngles.z), 3);
 		Harness.Run("click Back", "wait 3");

@@ -89,12 +89,8 @@ public class ScreenTests
 		Harness.Run("touch 300 900", "wait 0.1", "touch 570 900", "wait 0.1", "untouch", "wait 0.1");
 		Assert.Equal(45f, pivot.eulerAngles.y, 1);
 		Camera cam = pivot.GetComponentInChildren<Camera>();
-		Host.Touch(400, 900);
-		Host.Touch(680, 900, 1);
-		Harness.Run("wait 0.1");
-		Host.Touch(960, 900, 1);
-		Harness.Run("wait 0.1", "untouch", "wait 0.1");
-		Assert.Equal(30f, cam.fieldOfView, 1);
+		Harness.Run("touch 400 900", "touch 700 1000 1", "wait 0.1", "touch 800 1100 1", "wait 0.5", "untouch", "wait 0.1");
+		Assert.Equal(60f * Mathf.Sqrt(0.5f), cam.fieldOfView, 1);
 		Harness.Run("click Slow", "wait 0.5");
 		Assert.InRange(Time.timeScale, 0.25f, 0.25f + 2f / 30f);
 		Harness.Run("click Slow", "wait 0.1");

@@ -519,8 +519,10 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		static readonly List<Touch> touchList = new List<Touch>();
+		// The simulated mouse's movement this frame: the first finger's, in pixels times the default sensitivity 0.1.
+		static Vector2 mouseDelta;
 
-		internal static void Reset() { axes.Clear(); pressed.Clear(); touchList.Clear(); }
+		internal static void Reset() { axes.Clear(); pressed.Clear(); touchList.Clear(); mouseDelta = Vector2.zero; }
 
 		internal static void TouchAt(int finger, Vector2 position)
 		{
@@ -528,7 +530,11 @@ namespace UnityEngine
 			if (i < 0)
 				touchList.Add(new Touch { fingerId = finger, position = position, phase = TouchPhase.Began });
 			else
+			{
+				if (i == 0)
+					mouseDelta += (position - touchList[0].position) * 0.1f;
 				touchList[i] = new Touch { fingerId = finger, position = position, phase = TouchPhase.Moved };
+			}
 		}
 
 		internal static void Release(int finger)
@@ -541,12 +547,18 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			pressed.Clear();
+			mouseDelta = Vector2.zero;
 			touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < touchList.Count; ++i)
 				touchList[i] = new Touch { fingerId = touchList[i].fingerId, position = touchList[i].position, phase = TouchPhase.Stationary };
 		}
 
-		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
+		public static float GetAxis(string axisName)
+		{
+			if (axisName == "Mouse X" || axisName == "Mouse Y")
+				return axisName == "Mouse X" ? mouseDelta.x : mouseDelta.y;
+			return axes.TryGetValue(axisName, out var v) ? v : 0f;
+		}
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
 		public static int touchCount { get { return touchList.Count; } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
