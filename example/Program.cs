@@ -158,7 +158,7 @@ public static class Program
 	static bool Finger(string[] args, int index, out int finger)
 	{
 		finger = 0;
-		return args.Length <= index || (int.TryParse(args[index], NumberStyles.None, CultureInfo.InvariantCulture, out finger));
+		return args.Length <= index || int.TryParse(args[index], NumberStyles.None, CultureInfo.InvariantCulture, out finger);
 	}
 
 	static bool Number(string s, out float value)
