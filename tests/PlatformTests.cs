@@ -128,8 +128,11 @@ public class PlatformTests
 
 		// The licence check binds the licensing service, hears the refusal and unbinds; Deinit unbinds billing.
 		int bound = Connections();
+		var hold = new ManualResetEventSlim();
+		UiThread.Post(hold.Wait);
 		IAB.CheckLicense();
 		Assert.Equal(bound + 1, Connections());
+		hold.Set();
 		UiThread.WaitIdle();
 		Assert.Equal(bound, Connections());
 		IAB.Deinit();
