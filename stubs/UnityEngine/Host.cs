@@ -555,8 +555,10 @@ namespace UnityEngine
 
 		public static float GetAxis(string axisName)
 		{
-			if (axisName == "Mouse X" || axisName == "Mouse Y")
-				return axisName == "Mouse X" ? mouseDelta.x : mouseDelta.y;
+			if (axisName == "Mouse X")
+				return mouseDelta.x;
+			if (axisName == "Mouse Y")
+				return mouseDelta.y;
 			return axes.TryGetValue(axisName, out var v) ? v : 0f;
 		}
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
