@@ -46,24 +46,10 @@ public static class Harness
 		Host.Reset();
 	}
 
-	static int idleWorkers = -1;
-
-	/// <summary>The thread pool's workers that run something, the test runner's own included.</summary>
-	static int BusyWorkers()
-	{
-		System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
-		System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
-		return max - free;
-	}
-
 	static void Fresh()
 	{
 		// Work the last launch left on the thread pool, queued or running, or on the device's UI thread ends before its statics go.
-		if (idleWorkers < 0)
-			idleWorkers = BusyWorkers();
-		for (int i = 0; i < 500 && (System.Threading.ThreadPool.PendingWorkItemCount > 0 || BusyWorkers() > idleWorkers); ++i)
-			System.Threading.Thread.Sleep(10);
-		StandIns.Java.UiThread.WaitIdle();
+		Host.Settle();
 		if (snapshot == null)
 		{
 			snapshot = StaticFields().Select(f => (f, f.GetValue(null), Items(f.GetValue(null)))).ToList();

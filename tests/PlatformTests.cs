@@ -82,11 +82,7 @@ public class PlatformTests
 	static void Settle(Func<bool> done)
 	{
 		for (int i = 0; i < 200 && !done(); ++i)
-		{
-			UiThread.WaitIdle();
-			Thread.Sleep(5);
 			Host.Frame(1f / 30f);
-		}
 		Assert.True(done());
 	}
 
@@ -121,7 +117,6 @@ public class PlatformTests
 		IAB.GetPurchases();
 		IAB.ConsumePurchase("token-1");
 		Settle(() => store.purchaseQueries > 0 && store.consumed.Count > 0 && ThreadPool.PendingWorkItemCount == 0);
-		Thread.Sleep(20);
 		Host.Step(0.1f);
 		Assert.False(GameData.GetVehiclePurchased(3));
 		Assert.Equal("token-1", store.consumed[0]);
@@ -335,7 +330,6 @@ public class PlatformTests
 		Assert.Empty(answers[3]);
 		Assert.Equal(new[] { "vehicle_van" }, answers[4].Keys);
 		Settle(() => store.skuQueries == 2);
-		Thread.Sleep(20);
 		Host.Step(0.1f);
 		Assert.Equal(5, answers.Count);
 		Assert.Null(Global.GetCachedProductInfo("vehicle_rally", DateTime.UtcNow));
@@ -378,7 +372,6 @@ public class PlatformTests
 			events.Clear();
 			store.pay = screen;
 			Global.RequestProductPayment(product);
-			UiThread.WaitIdle();
 			Host.Frame(1f / 30f);
 			return string.Join(",", events);
 		}

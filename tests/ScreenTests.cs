@@ -37,16 +37,6 @@ public class ScreenTests
 		return Captured(() => Harness.Run(commands));
 	}
 
-	/// <summary>Runs frames until the store's worker threads have answered.</summary>
-	static void WaitFor(Func<bool> done)
-	{
-		for (int i = 0; i < 500 && !done(); ++i)
-		{
-			System.Threading.Thread.Sleep(10);
-			Harness.Run("wait 0.05");
-		}
-	}
-
 	static bool Active(string path)
 	{
 		return GameObject.Find("HUD").transform.Find(path).gameObject.activeInHierarchy;
@@ -182,16 +172,13 @@ public class ScreenTests
 	{
 		string dir = Harness.Launch();
 		GameData.SetVehicleUnlocked(2);
-		Harness.Run("click ShopButton");
-		WaitFor(() => Harness.Label("Label") != null);
+		Harness.Run("click ShopButton", "wait 1");
 		Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
 		Assert.Equal("Hatchback", Harness.Label("Label"));
 		Harness.Run("click Next");
-		WaitFor(() => Harness.Label("Price") != null);
 		Assert.Equal("Rally Hatchback", Harness.Label("Label"));
 		Assert.Equal("$0.99", Harness.Label("Price"));
-		Harness.Run("click Buy");
-		WaitFor(() => Harness.Label("TransactionStatus/Text") == "Purchase Failed");
+		Harness.Run("click Buy", "wait 1");
 		Assert.Equal("Purchase Failed", Harness.Label("TransactionStatus/Text"));
 		Assert.False(GameData.GetVehicleAvailable(1));
 		Harness.Run("click Next", "click Use", "wait 1");

@@ -239,8 +239,43 @@ namespace UnityEngine
 						co.Advance();
 		}
 
+		static int idleWorkers = -1;
+		static bool uiThreadStuck;
+
+		/// <summary>The thread pool's workers that run something.</summary>
+		static int BusyWorkers()
+		{
+			System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
+			System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
+			return max - free;
+		}
+
+		/// <summary>
+		/// Waits until the work handed to the thread pool (queued, or running beyond what ran when the host first
+		/// settled) and to the device's UI thread is done, as a device's frame time lets it run. Work that takes
+		/// longer than 3 s is waited for no more: it counts as idle from then on.
+		/// </summary>
+		public static void Settle()
+		{
+			if (idleWorkers < 0)
+				idleWorkers = BusyWorkers();
+			var deadline = DateTime.UtcNow.AddSeconds(3);
+			while (System.Threading.ThreadPool.PendingWorkItemCount > 0 || BusyWorkers() > idleWorkers)
+			{
+				if (DateTime.UtcNow > deadline)
+				{
+					idleWorkers = BusyWorkers();
+					break;
+				}
+				System.Threading.Thread.Sleep(1);
+			}
+			int left = uiThreadStuck ? 0 : (int)Math.Max(0, (deadline - DateTime.UtcNow).TotalMilliseconds);
+			uiThreadStuck = !StandIns.Java.UiThread.WaitIdle(left);
+		}
+
 		public static void Frame(float dt)
 		{
+			Settle();
 			Time.BeginFrame(dt);
 			(string target, string method, string arg)[] letters;
 			lock (mail)
