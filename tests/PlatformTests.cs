@@ -62,11 +62,11 @@ public class PlatformTests
 	Store store = new Store();
 
 	/// <summary>A launch whose stand-in output and store transaction updates are recorded, on the recording store.
-	/// The billing worker that the launch queued has started before the test goes on.</summary>
+	/// The billing worker that the launch queued is done before the test goes on.</summary>
 	void Launch()
 	{
 		Harness.Launch();
-		Settle(() => ThreadPool.PendingWorkItemCount == 0);
+		Host.Settle();
 		Host.Log = line => { lock (log) log.Add(line); };
 		Global.TransactionUpdateEvent += (product, state) => events.Add(product + " " + state);
 		PlayBilling.Current = store;
@@ -116,7 +116,7 @@ public class PlatformTests
 		store.owned = Purchase("vehicle_van", 0);
 		IAB.GetPurchases();
 		IAB.ConsumePurchase("token-1");
-		Settle(() => store.purchaseQueries > 0 && store.consumed.Count > 0 && ThreadPool.PendingWorkItemCount == 0);
+		Settle(() => store.purchaseQueries > 0 && store.consumed.Count > 0);
 		Host.Step(0.1f);
 		Assert.False(GameData.GetVehiclePurchased(3));
 		Assert.Equal("token-1", store.consumed[0]);
