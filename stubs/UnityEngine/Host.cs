@@ -239,7 +239,7 @@ namespace UnityEngine
 						co.Advance();
 		}
 
-		static int idleWorkers = -1;
+		static int idleWorkers = int.MaxValue;
 		static bool uiThreadStuck;
 
 		/// <summary>The thread pool's workers that run something.</summary>
@@ -251,14 +251,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Waits until the work handed to the thread pool (queued, or running beyond what ran when the host first
-		/// settled) and to the device's UI thread is done, as a device's frame time lets it run. Work that takes
+		/// Waits until the work handed to the thread pool (queued, or running beyond the fewest workers seen running
+		/// when it settled) and to the device's UI thread is done, as a device's frame time lets it run. Work that takes
 		/// longer than 3 s is waited for no more: it counts as idle from then on.
 		/// </summary>
 		public static void Settle()
 		{
-			if (idleWorkers < 0)
-				idleWorkers = BusyWorkers();
+			idleWorkers = Math.Min(idleWorkers, BusyWorkers());
 			var deadline = DateTime.UtcNow.AddSeconds(3);
 			while (System.Threading.ThreadPool.PendingWorkItemCount > 0 || BusyWorkers() > idleWorkers)
 			{
