@@ -53,6 +53,7 @@ public class Global : MonoBehaviour
 		while (!handle.WaitOne(0))
 			yield return null;
 
+		handle.Close();
 		callback();
 	}
 

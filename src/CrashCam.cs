@@ -115,9 +115,9 @@ public class CrashCam : MonoBehaviour {
 		xForm.position = Vector3.Lerp(xForm.position, wantedPos, trackRate * Time.deltaTime);
 
         RaycastHit rayHit;
-        Physics.Raycast(xForm.position, Vector3.down, out rayHit, 250f, groundMask);
+        bool groundBelow = Physics.Raycast(xForm.position, Vector3.down, out rayHit, 250f, groundMask);
 
-        if (rayHit.distance < minGroundHeight) {
+        if (groundBelow && rayHit.distance < minGroundHeight) {
 			xForm.position = new Vector3(xForm.position.x, rayHit.point.y + minGroundHeight, xForm.position.z);
         }
 	}

@@ -52,11 +52,11 @@ public class DestructibleProp : MonoBehaviour
             {
                 if (effect.useTransformRotation)
                 {
-                    FXManager.instance.CreateFX(effect.effect, effect.location.position, Quaternion.identity);
+                    FXManager.instance.CreateFX(effect.effect, effect.location.position, effect.location.rotation);
                 }
                 else
                 {
-                    FXManager.instance.CreateFX(effect.effect, effect.location.position, effect.location.rotation);
+                    FXManager.instance.CreateFX(effect.effect, effect.location.position, Quaternion.identity);
                 }
 
                 // NONE means the effect plays silently.

@@ -37,8 +37,8 @@ public class DizzyStars : MonoBehaviour
         float startVolume = sound.volume;
         while (time < fadeTime)
         {
-            // Linear fade from 1 to 0 over fadeTime, whatever the starting volume.
-            sound.volume = 1.0f - time / fadeTime;
+            // Linear fade from the starting volume to 0 over fadeTime.
+            sound.volume = startVolume * (1.0f - time / fadeTime);
             time += Time.deltaTime;
             yield return 0;
         }

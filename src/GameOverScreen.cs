@@ -249,7 +249,7 @@ public class GameOverScreen : MonoBehaviour
 			AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.CoinPickup);
 
 			adButton.gameObject.SetActive (false);
-			adText.text = "Earned " + rewardAmount;
+			adText.text = "Earned " + UnityEngine.Mathf.Min(100, rewardAmount);
 			coinImage.SetActive (false);
 
 			if (onCoinsChanged != null)

@@ -57,10 +57,10 @@ public class ImpactEffect : MonoBehaviour
 							velCurve.constantMax += rBody.velocity.x * inheritVelocityScale;
 							vel.x = velCurve;
 							
-							velCurve.constantMax += rBody.velocity.y * inheritVelocityScale;
+							velCurve.constantMax = rBody.velocity.y * inheritVelocityScale;
 							vel.y = velCurve;
 							
-							velCurve.constantMax += rBody.velocity.z * inheritVelocityScale;
+							velCurve.constantMax = rBody.velocity.z * inheritVelocityScale;
 							vel.z = velCurve;
 						}
 					}

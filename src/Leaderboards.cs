@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
@@ -68,8 +69,8 @@ public static class  Leaderboards {
 		var waiter = Global.CreateWaiter(wrappedResult);
 
 		LeaderboardCollection collection = friendsOnly ? LeaderboardCollection.Social : LeaderboardCollection.Public;
-		PlayGamesPlatform.Instance.LoadScores(leaderboardId, LeaderboardStart.TopScores, limit, collection, timeScopeMap[timeScope], scoreData => {
-			IScore[] scores = (scoreData != null && scoreData.Valid) ? scoreData.Scores : null;
+		PlayGamesPlatform.Instance.LoadScores(leaderboardId, LeaderboardStart.TopScores, skip + limit, collection, timeScopeMap[timeScope], scoreData => {
+			IScore[] scores = (scoreData != null && scoreData.Valid) ? scoreData.Scores.Skip(skip).ToArray() : null;
 			if (scores == null) {
 				Global.ReleaseWaiter(waiter);
 				return;

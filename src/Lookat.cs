@@ -27,6 +27,8 @@ public class Lookat : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
+		if (target == null)
+			return;
 		if(useOffset)
 			xForm.LookAt(target.position + offset);
 		else

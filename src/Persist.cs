@@ -76,7 +76,7 @@ public static class Persist
     {
         try
         {
-            using (FileStream outStream = File.OpenWrite(filePath))
+            using (FileStream outStream = File.Create(filePath))
             {
                 if (encrypted)
                 {

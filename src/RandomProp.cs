@@ -122,7 +122,7 @@ public class RandomProp : MonoBehaviour
         
         if (randomScale) 
         {
-            transform.localScale = Vector3.one * Random.Range(minScale, maxScale);
+            propObject.transform.localScale = Vector3.one * (minScale + (float)rng.NextDouble() * (maxScale - minScale));
         }
         
         propObject.SetActive(true);

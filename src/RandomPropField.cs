@@ -178,10 +178,10 @@ public class RandomPropField : MonoBehaviour
                 foreach (GameObject prop in field.props)
                 {
                     Vector3 offset = (prop.transform.position - origin);
-                    if (offset.z < -2)
+                    if (offset.z < -gridSize)
                         continue;
 
-                    int cornerTile = Mathf.RoundToInt(offset.x / 2);
+                    int cornerTile = Mathf.RoundToInt(offset.x / gridSize);
                     tileRange.Remove(cornerTile - 1, cornerTile + 1);
                 }
             }
@@ -226,7 +226,7 @@ public class RandomPropField : MonoBehaviour
 
                 propObject.transform.SetParent(transform);
 
-                Vector3 pos = origin + new Vector3(tile * 2f, 0, (float)steps * 2f);
+                Vector3 pos = origin + new Vector3(tile * gridSize, 0, (float)steps * gridSize);
 
                 RaycastHit info;
                 if (snapToGround)
@@ -266,7 +266,7 @@ public class RandomPropField : MonoBehaviour
             foreach (GameObject prop in stepProps)
             {
                 Vector3 offset = (prop.transform.position - origin);
-                int cornerTile = Mathf.RoundToInt(offset.x / 2);
+                int cornerTile = Mathf.RoundToInt(offset.x / gridSize);
                 tileRange.Remove(cornerTile - 1, cornerTile + 1);
             }
         }

@@ -41,6 +41,7 @@ public class ShieldFXController : MonoBehaviour
         // Starts the shrink early so it ends with god mode; with a 5 s duration, TurnOff runs at 4
         // s and the 1 s shrink ends at 5 s.
         timeToScaleDown = Time.time + (GameManager.instance.godModeDuration - scaleDownDuration);
+        StopAllCoroutines();
         StartCoroutine(ScaleShieldUp());
 	}
 

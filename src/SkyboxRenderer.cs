@@ -63,6 +63,7 @@ public class SkyboxRenderer : MonoBehaviour
                 Debug.Log("Writing " + bytes.Length + " bytes");
 
                 File.WriteAllBytes(Application.dataPath + "/SkyTextures/" + camera.name + ".png", bytes);
+                Destroy(tex2D);
             }
 
 
@@ -74,5 +75,11 @@ public class SkyboxRenderer : MonoBehaviour
     {
         if (!rendererd)
             Render();
+    }
+
+    void OnDestroy()
+    {
+        foreach (RenderTexture face in cubeFaces)
+            Destroy(face);
     }
 }

@@ -191,7 +191,7 @@ public class TimeScaleController : MonoBehaviour
                 starting = false;
                 on = true;
                 lerp = 0f;
-                Time.timeScale = 0.25f;
+                Time.timeScale = minScale;
             }
         }
         else if (on && !ending)

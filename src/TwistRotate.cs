@@ -16,9 +16,11 @@ public class TwistRotate : MonoBehaviour
 	void Update()
 	{
 		// Sets z rotation from the angle of the line between the first two touches. Atan2 gives
-		// radians, which are scaled by rotationScale.
+		// radians, turned into degrees and scaled by rotationScale.
+		if (Input.touchCount < 2)
+			return;
 		Vector2 vector = Input.GetTouch(0).position - Input.GetTouch(1).position;
-		float newAngle = Mathf.Atan2(vector.y, vector.x);
+		float newAngle = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
 		float diffAngle = Mathf.DeltaAngle(newAngle, oldAngle);
 		oldAngle = newAngle;
 

@@ -745,14 +745,14 @@ public class Vehicle : MonoBehaviour
             this.rBody.angularDrag = 2f;
             this.rBody.AddForce(new Vector3(0, -this.airborneDownForce, 0));
             this.rBody.AddForce(new Vector3(this.afterTouchForce * this.steeringAngle, 0, 0));
-            if((transform.localEulerAngles.x >= 0f && transform.localEulerAngles.x < 15f)
-                || (transform.localEulerAngles.x > 180f && transform.localEulerAngles.x < 360f))
+            if((rBody.transform.localEulerAngles.x >= 0f && rBody.transform.localEulerAngles.x < 15f)
+                || (rBody.transform.localEulerAngles.x > 180f && rBody.transform.localEulerAngles.x < 360f))
             {
                 this.rBody.AddRelativeTorque(new Vector3(-this.pitchTorque, 0f, 0f));
             }
-            else if(transform.localEulerAngles.x >= 15f)
+            else if(rBody.transform.localEulerAngles.x >= 15f)
             {
-                if(transform.localEulerAngles.x < 90)
+                if(rBody.transform.localEulerAngles.x < 90)
                 {
                     this.rBody.AddRelativeTorque(new Vector3(this.pitchTorque, 0f, 0));
                 }

@@ -86,7 +86,7 @@ public class Wheel : MonoBehaviour
         {
             this.wheel.brakeTorque = 1000f;
         }
-        if(!GameManager.gameStarted)
+        else if(!GameManager.gameStarted)
         {
             this.wheel.brakeTorque = this.myVehicle.currentBreakTorque;
         }

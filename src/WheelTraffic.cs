@@ -40,6 +40,7 @@ public class WheelTraffic : MonoBehaviour
         if(this.myVehicle.crashed)
         {
             this.wheel.brakeTorque = this.myVehicle.brakeTorque;
+            this.wheel.motorTorque = 0f;
             return;
         }
         else

@@ -178,6 +178,10 @@ public class PlatformTests
 		Assert.True(reported);
 		Leaderboards.Show("board");
 		Assert.True(Logged("  1. Player 12500"));
+		LeaderboardScore[] page = null;
+		Leaderboards.GetScores("board", false, GKLeaderboardTimeScope.AllTime, 1, 25, scores => page = scores);
+		Harness.Run("wait 0.1");
+		Assert.Empty(page);
 
 		Global.SignOut();
 		Assert.False(signedIn);
@@ -279,9 +283,16 @@ public class PlatformTests
 		Harness.Run("click Screenshot", "wait 0.1");
 		Transform dial = hud.Find("ScreenshotScreen/RollDial");
 		dial.gameObject.SetActive(true);
-		Harness.Run("touch 100 100", "touch 200 300 1", "wait 0.04", "untouch");
+		Harness.Run("touch 100 100", "touch 200 300 1", "wait 0.04");
+		// With fewer than two fingers it keeps its angle.
+		TextWriter stderr = Console.Error;
+		var errors = new StringWriter();
+		Console.SetError(errors);
+		Harness.Run("untouch 1", "wait 0.04", "untouch", "wait 0.04");
+		Console.SetError(stderr);
 		dial.gameObject.SetActive(false);
-		Assert.Equal(Mathf.Atan2(-200f, -100f), Mathf.DeltaAngle(0f, dial.localEulerAngles.z), 3);
+		Assert.Empty(errors.ToString());
+		Assert.Equal(Mathf.Atan2(-200f, -100f) * Mathf.Rad2Deg, Mathf.DeltaAngle(0f, dial.localEulerAngles.z), 3);
 		Harness.Run("click Back", "wait 3");
 		Assert.False(hint.activeSelf);
 

@@ -111,8 +111,16 @@ public class RunTests
 		float best = GameData.travelledDistance;
 		GameObject[] faces = Car.myDriver.faces;
 		GameObject face = faces.Single(f => f.activeSelf);
-		Harness.Run("wait 0.5", "hit Hips Road");
+		Harness.Run("wait 0.5");
+		Vector3 flying = Car.myDriver.mainBody.velocity;
+		Harness.Run("hit Hips Road");
 		Assert.True(faces[(int)Driver.FaceExpression.Wince].activeSelf);
+		// The sparks carry half the body's speed, axis by axis.
+		Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), fx =>
+		{
+			ParticleSystem.VelocityOverLifetimeModule v = fx.velocityOverLifetime;
+			return Vector3.Distance(new Vector3(v.x.constantMax, v.y.constantMax, v.z.constantMax), flying * 0.5f) < 1e-4f;
+		});
 		Assert.Null(GameObject.Find("DizzyStars(Clone)"));
 		Host.Frame(Frame);
 		Assert.NotNull(GameObject.Find("DizzyStars(Clone)"));
@@ -152,8 +160,12 @@ public class RunTests
 		Assert.True(GameManager.instance.godMode);
 		Assert.Equal(GameData.travelledDistance + 1000f, GameManager.nextShieldDistanceAllowed);
 		Assert.NotNull(GameObject.Find("HUD/GameScreen/Root/Shield"));
+		tree.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 		Harness.Run("hit COL_Body Tree");
 		Assert.False(tree.activeSelf);
+		// Its sparks stand upright where it stood, however it was turned.
+		Vector3 fxPoint = tree.transform.Find("FXPoint").position;
+		Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), fx => fx.transform.position == fxPoint && Vector3.Angle(fx.transform.forward, Vector3.forward) < 0.01f);
 		Assert.Equal(1, GameData.treesHit);
 		Harness.Run("wait 5");
 		Assert.InRange(GameObject.Find("Shield/Image").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.4f, 0.6f);
@@ -313,6 +325,14 @@ public class RunTests
 		Assert.True(sections.Last().GetEndPoint().position.z - z >= 139f);
 		Assert.True(z - sections[0].GetEndPoint().position.z <= 122f);
 		Assert.Contains(sections, s => s.GetComponentsInChildren<RandomPropField>().Any(p => p.transform.childCount > 0));
+		// A spot that scales its prop at random leaves its own scale alone.
+		RandomProp[] scaling = sections.SelectMany(s => s.GetComponentsInChildren<RandomProp>()).Where(p => p.randomScale).ToArray();
+		Assert.NotEmpty(scaling);
+		Assert.All(scaling, spot =>
+		{
+			Assert.Equal(Vector3.one, spot.transform.localScale);
+			Assert.All(spot.transform.Cast<Transform>(), prop => Assert.InRange(prop.localScale.x, spot.minScale, spot.maxScale));
+		});
 	}
 
 	[Fact]
@@ -338,6 +358,26 @@ public class RunTests
 			Harness.Run("wait 3");
 		}
 		Assert.True(pairs > 10);
+
+		// Fields on a grid of 4 keep their props on that grid, inside their areas.
+		Harness.Launch();
+		foreach (RandomPropField field in Resources.LoadAll<GameObject>("Sections").Append(GameObject.Find("Section_Pool")).SelectMany(s => s.GetComponentsInChildren<RandomPropField>(true)))
+			field.gridSize = 4;
+		Harness.Run("click StartButton", "wait 4.5");
+		int placed = 0;
+		WorldBuilder.instance.ForEachActiveSection(s =>
+		{
+			foreach (BoxCollider area in s.GetComponentsInChildren<RandomPropField>().Select(f => f.GetComponent<BoxCollider>()).Where(a => a != null))
+				foreach (Transform prop in area.transform)
+				{
+					Vector3 cell = (prop.position - area.bounds.min - new Vector3(1f, 0f, 1f)) / 4f;
+					Assert.Equal(Mathf.Round(cell.x), cell.x, 3);
+					Assert.Equal(Mathf.Round(cell.z), cell.z, 3);
+					Assert.True(cell.x * 4f < area.bounds.size.x && cell.z * 4f < area.bounds.size.z);
+					++placed;
+				}
+		});
+		Assert.True(placed > 3);
 	}
 
 	[Fact]

@@ -104,6 +104,12 @@ public class SaveTests
 		Assert.True(File.Exists(path + ".dat"));
 		Assert.False(File.Exists(path + ".tmp"));
 		Assert.Equal(30, GameData.GetTotalCoinCount());
+
+		// A longer temp file left by a failed save is written over in full.
+		long length = new FileInfo(path + ".dat").Length;
+		File.WriteAllBytes(path + ".tmp", new byte[4096]);
+		Assert.True(GameData.Save());
+		Assert.Equal(length, new FileInfo(path + ".dat").Length);
 	}
 
 	[Fact]

@@ -43,6 +43,8 @@ namespace android.os
 		public string[] getStringArrayList(string key)
 		{
 			AndroidJavaObject list = jo.Call<AndroidJavaObject>("getStringArrayList", key);
+			if (list == null)
+				return new string[0];
 			var size = list.Call<int>("size");
 			var arr = new string[size];
 			for (var i = 0; i < size; i++)
