@@ -61,7 +61,7 @@ public class CrashCam : MonoBehaviour {
 		if(!myManager.myVehicle.cliffed && !GameManager.instance.playerVehicle.myDriver.cliffed)
 			UpdateTrackPos();
 
-		UpdatFieldOfView();
+		UpdateFieldOfView();
 
 		UpdateLookatTarget();
 
@@ -70,7 +70,7 @@ public class CrashCam : MonoBehaviour {
         CameraManager.instance.UpdateSky();
 	}
 
-	void UpdatFieldOfView () {
+	void UpdateFieldOfView () {
 		Vector3 distance = target.position - xForm.position;
 
 		float dotServ = Vector3.Dot(distance,  xForm.forward);

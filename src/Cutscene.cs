@@ -54,7 +54,7 @@ public class Cutscene : MonoBehaviour
     private void OnEnable()
     {
         // Subscribed only while enabled, so a disabled cutscene ignores the start event.
-        GameManager.onStartCutScene += StartCustScene;
+        GameManager.onStartCutScene += StartCutScene;
 
         if (GameManager.instance != null)
         {
@@ -68,10 +68,10 @@ public class Cutscene : MonoBehaviour
 
     private void OnDisable()
     {
-        GameManager.onStartCutScene -= StartCustScene;
+        GameManager.onStartCutScene -= StartCutScene;
     }
 
-    void StartCustScene()
+    void StartCutScene()
     {
         if (onCutSceneStarted != null)
         {

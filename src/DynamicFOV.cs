@@ -26,10 +26,10 @@ public class DynamicFOV : MonoBehaviour {
 	}
 
 	void LateUpdate () {
-		UpdatFieldOfView();
+		UpdateFieldOfView();
 	}
 	
-	void UpdatFieldOfView () {
+	void UpdateFieldOfView () {
 		Vector3 distance = target.position - xForm.position;
 
         float dotServ = Vector3.Dot(distance, xForm.forward);

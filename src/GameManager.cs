@@ -8,8 +8,8 @@ public class GameManager : MonoBehaviour
 
 	public static event Action onStartCutScene;
 	public static event Action onGameStarted;
-	public static event Action onGodeModeStarted;
-	public static event Action onGodeModeFinished;
+	public static event Action onGodModeStarted;
+	public static event Action onGodModeFinished;
 	public static event Action onPaused;
 	public static event Action onUnPaused;
 	public static event Action onScreenShotToggled;
@@ -176,7 +176,7 @@ public class GameManager : MonoBehaviour
 		}
 	}
 	
-	public void CreatUIVehicle(int carIndex, bool showCrate)
+	public void CreateUIVehicle(int carIndex, bool showCrate)
 	{
 		currentUIVehicleRoot = (GameObject)Instantiate(UIVehiclePrefab, transform.position, transform.rotation);
 
@@ -358,8 +358,8 @@ public class GameManager : MonoBehaviour
 			godMode = true;
 			currentGodModeTime = 0f;
 
-			if (onGodeModeStarted != null)
-				onGodeModeStarted();
+			if (onGodModeStarted != null)
+				onGodModeStarted();
 		}
 		//if the god mode was already on we just refresh it
 		else if (godMode)
@@ -411,8 +411,8 @@ public class GameManager : MonoBehaviour
 			{
 				godMode = false;
 
-				if (onGodeModeFinished != null)
-					onGodeModeFinished();
+				if (onGodModeFinished != null)
+					onGodModeFinished();
 			}
 		}
 	}

@@ -362,7 +362,7 @@ public class GameOverScreen : MonoBehaviour
 				string name = data [trialVehicle].label;
 				trialText.text = string.Format ("Try \"{0}\" ?", name);
 
-				GameManager.instance.CreatUIVehicle (trialVehicle, false);
+				GameManager.instance.CreateUIVehicle (trialVehicle, false);
 			}
 		}
 

@@ -45,15 +45,15 @@ public class GameScreen : MonoBehaviour
 	void OnEnable()
 	{
 		GameManager.onGameStarted += EnableRoot;
-		GameManager.onGodeModeStarted += DisplayShield;
-		GameManager.onGodeModeFinished += HideShield;
+		GameManager.onGodModeStarted += DisplayShield;
+		GameManager.onGodModeFinished += HideShield;
 	}
 
 	void OnDisable()
 	{
 		GameManager.onGameStarted -= EnableRoot;
-		GameManager.onGodeModeStarted -= DisplayShield;
-		GameManager.onGodeModeFinished -= HideShield;
+		GameManager.onGodModeStarted -= DisplayShield;
+		GameManager.onGodModeFinished -= HideShield;
 	}
 
 	void DisplayShield()

@@ -106,9 +106,9 @@ public class IntroController : MonoBehaviour
 
 	void AddVehiclePhysicsVibrations()
 	{
-		float rodRoughness = 1f; 
-		float rodWobble = 4f;
-		float intensity = rodRoughness * Mathf.PerlinNoise( Time.time * rodWobble , 0);
+		float roadRoughness = 1f; 
+		float roadWobble = 4f;
+		float intensity = roadRoughness * Mathf.PerlinNoise( Time.time * roadWobble , 0);
 		vehicle.rBody.AddForce(Vector3.down * intensity * vehicleVibrationScale, ForceMode.Impulse);
 	}
 }

@@ -61,7 +61,7 @@ public class PrizeScreen : MonoBehaviour
 		Analytics.PrizeAwarded(prizeVehicle, wasAvailable);
 
 		GameManager.instance.HideUIVehicle();
-		GameManager.instance.CreatUIVehicle(prizeVehicle, true);
+		GameManager.instance.CreateUIVehicle(prizeVehicle, true);
 		label.text = data[prizeVehicle].label;
 		useButton.interactable = true;
 	}

@@ -22,14 +22,14 @@ public class ShieldFXController : MonoBehaviour
 
     void OnEnable() 
     {
-        GameManager.onGodeModeStarted += TurnOn;
+        GameManager.onGodModeStarted += TurnOn;
         Vehicle.onVehicleCliffed += TurnOff;
         Vehicle.onVehicleCrashed += TurnOff;
     }
 
     void OnDisable() 
     {
-        GameManager.onGodeModeStarted -= TurnOn;
+        GameManager.onGodModeStarted -= TurnOn;
         Vehicle.onVehicleCliffed -= TurnOff;
         Vehicle.onVehicleCrashed -= TurnOff;
     }

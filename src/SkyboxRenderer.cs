@@ -12,7 +12,7 @@ public class SkyboxRenderer : MonoBehaviour
 
     Camera[] cameras;
     RenderTexture[] cubeFaces;
-    bool rendererd = false;
+    bool rendered = false;
 
 
     /// <summary>
@@ -42,7 +42,7 @@ public class SkyboxRenderer : MonoBehaviour
     /// </summary>
     void Render()
     {
-        rendererd = true;
+        rendered = true;
 
         foreach (Camera camera in cameras)
         {
@@ -73,7 +73,7 @@ public class SkyboxRenderer : MonoBehaviour
 
     void Update()
     {
-        if (!rendererd)
+        if (!rendered)
             Render();
     }
 
