@@ -208,15 +208,15 @@ public class Global : MonoBehaviour
 			return;
 
 		// Parse the product string
-		var toutputObj = Json.Deserialize(productsString) as List<object>;
-		var table = new Dictionary<string, StoreProduct>(toutputObj.Count);
+		var products = Json.Deserialize(productsString) as List<object>;
+		var table = new Dictionary<string, StoreProduct>(products.Count);
 
 		// Calculate cache validity
 		System.DateTime validTime = System.DateTime.UtcNow.AddMinutes(15);
 
-		for (int i = 0; i < toutputObj.Count; i++)
+		for (int i = 0; i < products.Count; i++)
 		{
-			Dictionary<string, object> product = toutputObj[i] as Dictionary<string, object>;
+			Dictionary<string, object> product = products[i] as Dictionary<string, object>;
 
 			StoreProduct p = new StoreProduct();
 			p.productIdentifier = product["productId"] as string;

@@ -73,8 +73,8 @@ public class CrashCam : MonoBehaviour {
 	void UpdateFieldOfView () {
 		Vector3 distance = target.position - xForm.position;
 
-		float dotServ = Vector3.Dot(distance,  xForm.forward);
-		float angle = Mathf.Atan(fovHeight * 0.5f / dotServ);
+		float forwardDistance = Vector3.Dot(distance,  xForm.forward);
+		float angle = Mathf.Atan(fovHeight * 0.5f / forwardDistance);
 
 		myCamera.fieldOfView = angle * 2f * Mathf.Rad2Deg;
 

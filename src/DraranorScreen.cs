@@ -46,11 +46,11 @@ public class DraranorScreen : MonoBehaviour
 
     void OnEnable()
     {
-        HUDManager.Screen current = HUDManager.instance.GetLastScreen();
+        HUDManager.Screen previous = HUDManager.instance.GetLastScreen();
 
-        if(current != HUDManager.Screen.Credits)
+        if(previous != HUDManager.Screen.Credits)
         {
-            lastScreen = current;
+            lastScreen = previous;
         }
     }
 

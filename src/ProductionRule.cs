@@ -31,11 +31,11 @@ public class GenerationRules
 
 	public static GenerationRules FromResource(string path)
 	{
-		TextAsset rtextAsset = Resources.Load<TextAsset>(path);
+		TextAsset textAsset = Resources.Load<TextAsset>(path);
 
 		GenerationRules generationRules;
 		generationRules = new GenerationRules();
-		generationRules.Parse(rtextAsset.text, path);
+		generationRules.Parse(textAsset.text, path);
 
 		return generationRules;
 	}

@@ -69,13 +69,13 @@ public class RandomProp : MonoBehaviour
             limit = 4;
         }
 
-        bool explicitScale      = propName.StartsWith("|");
+        bool noTurn             = propName.StartsWith("|");
         bool randomRot          = propName.StartsWith("*");
         bool flip               = propName.StartsWith("-");
         bool alignToNormal      = propName.StartsWith("^");
         bool rotate90           = propName.StartsWith("+");
 
-        if(explicitScale || randomRot || flip || alignToNormal || rotate90)
+        if(noTurn || randomRot || flip || alignToNormal || rotate90)
             propName = propName.Substring(1);
             
         GameObject propObject = WorldBuilder.instance.GetProp(propName);
@@ -103,7 +103,7 @@ public class RandomProp : MonoBehaviour
             propObject.transform.Rotate(0, rng.Next(4) * 90f, 0);
         }
 
-        if (explicitScale) 
+        if (noTurn) 
         {
             propObject.transform.localEulerAngles = Vector3.zero;
         } 

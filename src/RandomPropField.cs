@@ -216,10 +216,10 @@ public class RandomPropField : MonoBehaviour
                 string propName = producer.GetNextSymbol();
                 producer.Reset(axiom, rng);
 
-                bool explicitScale = propName.StartsWith("+");
+                bool noTurn = propName.StartsWith("+");
                 bool randomRot = propName.StartsWith("*");
 
-                if (explicitScale || randomRot)
+                if (noTurn || randomRot)
                     propName = propName.Substring(1);
 
                 GameObject propObject = WorldBuilder.instance.GetProp(propName);
@@ -239,7 +239,7 @@ public class RandomPropField : MonoBehaviour
 
                 propObject.transform.position = pos;
 
-                if (explicitScale)
+                if (noTurn)
                 {
                     propObject.transform.localEulerAngles = Vector3.zero;
                 }

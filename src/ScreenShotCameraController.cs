@@ -46,7 +46,7 @@ public class ScreenShotCameraController : MonoBehaviour
 	float startFOV;
 
     bool dragGesture = false;
-    Vector2 lastDragVector;
+    Vector2 lastDragPosition;
 
 	void Awake()
     {
@@ -122,16 +122,16 @@ public class ScreenShotCameraController : MonoBehaviour
 			cam.fieldOfView = Mathf.Clamp(startFOV * startPinchVectorMag / pinchMag, minFOV, maxFOV);
 
 			// Pinch Pan
-			float deltaFOV = cam.fieldOfView;
+			float fov = cam.fieldOfView;
 			// Pan is scaled by the current field of view. With FOV 60 and a 500 px wide preview,
 			// moving the midpoint 100 px turns the camera 12 degrees.
 			Rect previewRect = ScreenshotScreen.instance.GetPreviewRect();
 			Vector2 deltaPos = pinchCenter - lastPinchCenter;
-			camPanEuler += new Vector3(deltaFOV * deltaPos.y / previewRect.height, -deltaFOV * deltaPos.x / previewRect.width, 0.0f);
+			camPanEuler += new Vector3(fov * deltaPos.y / previewRect.height, -fov * deltaPos.x / previewRect.width, 0.0f);
 			// Pan is limited to 40% of the field of view each way, for example ±24 degrees at FOV
 			// 60.
-			camPanEuler.x = Mathf.Clamp(camPanEuler.x, -deltaFOV * 0.4f,  deltaFOV * 0.4f);
-			camPanEuler.y = Mathf.Clamp(camPanEuler.y, -deltaFOV * 0.4f,  deltaFOV * 0.4f);
+			camPanEuler.x = Mathf.Clamp(camPanEuler.x, -fov * 0.4f,  fov * 0.4f);
+			camPanEuler.y = Mathf.Clamp(camPanEuler.y, -fov * 0.4f,  fov * 0.4f);
 			camXForm.localEulerAngles = camPanEuler;
 			lastPinchCenter = pinchCenter;
 
@@ -170,22 +170,21 @@ public class ScreenShotCameraController : MonoBehaviour
                 return;
 
             dragGesture = true;
-            // Holds the last touch position, not a delta.
-            lastDragVector = Input.GetTouch(0).position;
+            lastDragPosition = Input.GetTouch(0).position;
         }
         else
         {
             Rect screenRect = ScreenshotScreen.instance.GetPreviewRect();
 
             Vector2 touchVec = Input.GetTouch(0).position;
-            Vector2 dragVec = touchVec - lastDragVector;
+            Vector2 dragVec = touchVec - lastDragPosition;
 
             // normalize to [ (-1,-1), (1,1) ]
             dragVec.x /= screenRect.width;
             // Drag as a fraction of the preview size. A full-width drag yields 1.0, which is 180 ×
             // rotationSpeed degrees of yaw.
             dragVec.y /= screenRect.height;
-            lastDragVector = touchVec;
+            lastDragPosition = touchVec;
 
             // Account for roll
 			// rotate drag to camera frame

@@ -19,8 +19,8 @@ public class TwistRotate : MonoBehaviour
 		// radians, turned into degrees and scaled by rotationScale.
 		if (Input.touchCount < 2)
 			return;
-		Vector2 vector = Input.GetTouch(0).position - Input.GetTouch(1).position;
-		float newAngle = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
+		Vector2 touchDelta = Input.GetTouch(0).position - Input.GetTouch(1).position;
+		float newAngle = Mathf.Atan2(touchDelta.y, touchDelta.x) * Mathf.Rad2Deg;
 		float diffAngle = Mathf.DeltaAngle(newAngle, oldAngle);
 		oldAngle = newAngle;
 

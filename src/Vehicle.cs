@@ -544,23 +544,23 @@ public class Vehicle : MonoBehaviour
     /// </summary>
     void  EngineSound ()
     {
-        float  numberCache = 1f;
+        float  pitch = 1f;
         if(airborne)
         {
-            numberCache = engineMinPitch;
+            pitch = engineMinPitch;
         }
         else
         {
-            numberCache = engineMinPitch + (rBody.velocity.magnitude - basePitchVelocity) * ( engineMaxPitch - engineMinPitch ) / ( peakPitchVelocity - basePitchVelocity );
+            pitch = engineMinPitch + (rBody.velocity.magnitude - basePitchVelocity) * ( engineMaxPitch - engineMinPitch ) / ( peakPitchVelocity - basePitchVelocity );
         }
-        numberCache = Mathf.Clamp(numberCache, engineMinPitch, engineMaxPitch);
+        pitch = Mathf.Clamp(pitch, engineMinPitch, engineMaxPitch);
         if(Time.timeScale == 0f)
         {
             engineSoundSource.pitch = 0f;
         }
         else
         {
-            engineSoundSource.pitch = Mathf.Lerp(engineSoundSource.pitch, numberCache * Time.timeScale, enginePitchChangeRate * Time.deltaTime);
+            engineSoundSource.pitch = Mathf.Lerp(engineSoundSource.pitch, pitch * Time.timeScale, enginePitchChangeRate * Time.deltaTime);
         }
     }
 
