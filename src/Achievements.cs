@@ -89,7 +89,7 @@ public static class Achievements
 	public static void SetProgress(AchievementId id, int progress, int target)
 	{
 		// Fraction of target clamped to 0..1, e.g. 3 of 4 gives 0.75 and 6 of 4 gives 1.
-		SetProgress(id, Mathf.Clamp01((float)progress / (float)target));
+		SetProgress(id, Mathf.Clamp01((float)progress / target));
 	}	
 
 	public static float GetProgress(AchievementId id)

@@ -211,7 +211,7 @@ public class AdMediation : MonoBehaviour
     {
         if (Advertisement.isSupported) 
         {
-            Advertisement.Initialize(unityAdsAppId.ToString(), unityAdsTestMode);
+            Advertisement.Initialize(unityAdsAppId, unityAdsTestMode);
     
         }
     }

@@ -118,7 +118,7 @@ public class CameraManager : MonoBehaviour {
         if (!PlayerPrefs.HasKey("CockpitView")) {
             PlayerPrefs.SetInt("CockpitView", 0);
         } else {
-            cockpit = (PlayerPrefs.GetInt("CockpitView") == 1) ? true : false;
+            cockpit = PlayerPrefs.GetInt("CockpitView") == 1;
             ChangeView(cockpit);
         }
 

@@ -44,7 +44,7 @@ public class CarSelection : MonoBehaviour
         }
 
         // The new car takes this object's pose and is parented under it.
-        currentCar = (GameObject)Instantiate(VehicleInfoSet.instance.data[carIndex].prefab, transform.position, transform.rotation);
+        currentCar = Instantiate(VehicleInfoSet.instance.data[carIndex].prefab, transform.position, transform.rotation);
         currentCar.transform.parent = transform;
     }
 }

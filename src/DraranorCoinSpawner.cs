@@ -47,12 +47,12 @@ public class DraranorCoinSpawner : MonoBehaviour
     {
         if (myCoin == null)
         {
-            myCoin = Instantiate(draranorCoin, transform.position, Quaternion.identity) as GameObject;
+            myCoin = Instantiate(draranorCoin, transform.position, Quaternion.identity);
             myCoin.transform.parent = transform;
             myCoin.transform.localPosition = Vector3.zero;
 
             //Instantiate shield as well
-            myShield = Instantiate(shield, transform.position, Quaternion.identity) as GameObject;
+            myShield = Instantiate(shield, transform.position, Quaternion.identity);
             myShield.transform.parent = transform;
             myShield.transform.localPosition = Vector3.zero;
         }

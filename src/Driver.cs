@@ -175,7 +175,7 @@ public class Driver : MonoBehaviour
 	{
 		starsCreated = true;
 
-		GameObject stars = (GameObject)Instantiate(dizzyStarsPrefab, driversHead.position, Quaternion.identity);
+		GameObject stars = Instantiate(dizzyStarsPrefab, driversHead.position, Quaternion.identity);
 		stars.GetComponent<DizzyStars>().head = driversHead;
 
 		// The End button may have shown Game Over already.

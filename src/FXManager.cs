@@ -53,7 +53,7 @@ public class FXManager : MonoBehaviour
 		ParticleSystem fx = copies[i][nextCopy[i]];
 		if (fx == null)
 		{
-			fx = ((GameObject)Instantiate(prefabs[i])).GetComponent<ParticleSystem>();
+			fx = Instantiate(prefabs[i]).GetComponent<ParticleSystem>();
 			copies[i][nextCopy[i]] = fx;
 		}
 		nextCopy[i] = (nextCopy[i] + 1) % copies[i].Length;

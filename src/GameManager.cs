@@ -114,13 +114,13 @@ public class GameManager : MonoBehaviour
 		cameraSpawnPos = GameObject.Find("CameraSpawnPosition").transform;
 
 		//create the player vehicle instance
-		GameObject instance = (GameObject)Instantiate(VehicleInfoSet.instance.data[GameData.GetVehicle()].prefab, spawnPos, Quaternion.identity);
+		GameObject instance = Instantiate(VehicleInfoSet.instance.data[GameData.GetVehicle()].prefab, spawnPos, Quaternion.identity);
 		playerVehicle = instance.GetComponent<Vehicle>();
 		playerVehicle.rBody.isKinematic = false;
 
 
 		//create cut scene logic
-		intro = ((GameObject)Instantiate(introPrefab, worldRoot.position, Quaternion.identity)).GetComponent<IntroController>();
+		intro = Instantiate(introPrefab, worldRoot.position, Quaternion.identity).GetComponent<IntroController>();
 		intro.transform.parent = worldRoot;
 		intro.vehicle = playerVehicle;
 
@@ -178,10 +178,10 @@ public class GameManager : MonoBehaviour
 	
 	public void CreateUIVehicle(int carIndex, bool showCrate)
 	{
-		currentUIVehicleRoot = (GameObject)Instantiate(UIVehiclePrefab, transform.position, transform.rotation);
+		currentUIVehicleRoot = Instantiate(UIVehiclePrefab, transform.position, transform.rotation);
 
 		Transform uiCarRoot = currentUIVehicleRoot.transform.Find("VehicleRoot");
-		currentUICar = (GameObject)Instantiate(VehicleInfoSet.instance.data[carIndex].prefab, uiCarRoot.position, uiCarRoot.rotation);
+		currentUICar = Instantiate(VehicleInfoSet.instance.data[carIndex].prefab, uiCarRoot.position, uiCarRoot.rotation);
 		currentUICar.transform.localScale *= currentUICar.GetComponent<Vehicle>().UIDisplayScale;
 		currentUICar.transform.parent = uiCarRoot;
 
@@ -231,7 +231,7 @@ public class GameManager : MonoBehaviour
 
 		Transform cockpitPosition = playerVehicle.transform.Find("Body/CockpitCameraPosition");
 
-		GameObject instance = (GameObject)Instantiate(cameraManagerPrefab, cameraSpawnPos.position, cameraSpawnPos.rotation);
+		GameObject instance = Instantiate(cameraManagerPrefab, cameraSpawnPos.position, cameraSpawnPos.rotation);
 		CameraManager camMan = instance.GetComponent<CameraManager>();
 
 		camMan.skyCameraXForm = GameObject.Find("Sky").transform.Find("SkyCamera").transform;

@@ -57,7 +57,7 @@ public class IntroController : MonoBehaviour
 		{
 			sections[count] = new SectionLink();
 			
-			sections[count].mySection = (GameObject) Instantiate (roadSectionprefab, Vector3.zero, Quaternion.identity);
+			sections[count].mySection = Instantiate (roadSectionprefab, Vector3.zero, Quaternion.identity);
 			sections[count].mySection.name = "Section_0" + count;
 			sections[count].mySection.transform.parent = transform;
 			sections[count].mySection.transform.localPosition = new Vector3 (0, 0, position);

@@ -33,8 +33,7 @@ public class GenerationRules
 	{
 		TextAsset textAsset = Resources.Load<TextAsset>(path);
 
-		GenerationRules generationRules;
-		generationRules = new GenerationRules();
+		GenerationRules generationRules = new GenerationRules();
 		generationRules.Parse(textAsset.text, path);
 
 		return generationRules;

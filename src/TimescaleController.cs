@@ -219,7 +219,7 @@ public class TimeScaleController : MonoBehaviour
                 {
                     // The scale rises by 1/manualDuration per real second. With the defaults,
                     // going from 0 to 0.25 takes 0.125 seconds.
-                    Time.timeScale = Time.timeScale + Time.unscaledDeltaTime / manualDuration;
+                    Time.timeScale += Time.unscaledDeltaTime / manualDuration;
                 }
             }
             else 
@@ -244,14 +244,14 @@ public class TimeScaleController : MonoBehaviour
         {
             if (Time.timeScale > minScale)
             {
-                Time.timeScale = Time.timeScale - Time.unscaledDeltaTime / manualDuration;
+                Time.timeScale -= Time.unscaledDeltaTime / manualDuration;
             }
         }
         else if (speedUp)
         {
             if (Time.timeScale < maxScale)
             {
-                Time.timeScale = Time.timeScale + Time.unscaledDeltaTime / manualDuration;
+                Time.timeScale += Time.unscaledDeltaTime / manualDuration;
             }
         }
         else

@@ -57,7 +57,7 @@ public class TrafficSpawner : MonoBehaviour
         //Create a pool of vehicles
         for (int i = 0; i < vehiclePrefabs.Length; i++)
         {
-            vehicles[i] = Instantiate(vehiclePrefabs[i], Vector3.zero, Quaternion.identity) as GameObject;
+            vehicles[i] = Instantiate(vehiclePrefabs[i], Vector3.zero, Quaternion.identity);
             vehicles[i].transform.parent = vehiclesParent;
             vehicles[i].SetActive(false);
         }

@@ -295,7 +295,7 @@ public class Vehicle : MonoBehaviour
             Transform  driverSeat = transform.Find("Body/DriverPosition");
             Transform  leftHandIKTarget = this.steeringWheelRoot.Find("LeftHandAnchor");
             Transform  rightHandIKTarget = this.steeringWheelRoot.Find("RightHandAnchor");
-            myDriver = (Instantiate(driverPrefab, driverSeat.position, driverSeat.rotation) as GameObject).GetComponent<Driver>();
+            myDriver = Instantiate(driverPrefab, driverSeat.position, driverSeat.rotation).GetComponent<Driver>();
             myDriver.myVehicle = this;
             myDriver.transform.parent = driverSeat;
             myDriver.leftArmIK.target = leftHandIKTarget;
