@@ -408,7 +408,7 @@ public class GameData
 
 		// Flips: 1/10/100
 		Achievements.SetProgress(AchievementId.flipbronze,	current.carFlipsTotal, 1);
-		Achievements.SetProgress(AchievementId.flipsilver,	current.carFlipsTotal, TRIAL_OFFER_INTERVAL_INITIAL);
+		Achievements.SetProgress(AchievementId.flipsilver,	current.carFlipsTotal, 10);
 		Achievements.SetProgress(AchievementId.flipgold,	current.carFlipsTotal, 100);
 
 		Achievements.ReportAll();

@@ -40,7 +40,7 @@ public class TrafficSpawner : MonoBehaviour
 
         //Set number of max active vehicles
         if(maxActiveVehicles > vehiclePrefabs.Length) {
-            // The cap keeps the active count below the pool size, so the free-slot search at 963
+            // The cap keeps the active count below the pool size, so the free-slot search in Spawn
             // always finds an inactive vehicle. An empty prefab list caps it at 0, so nothing
             // spawns.
             maxActiveVehicles = vehiclePrefabs.Length;
